@@ -8,13 +8,14 @@ namespace Ixrorio
     public class Collection : GameEnt
     {
         /// <summary>
-        /// NumTypes is the count of rarities (3), not a rarity that can be assigned.
+        /// NumTypes is the count of rarities (4), not a rarity that can be assigned.
         /// </summary>
         public enum Rarity
         {
             Common,
             Uncommon,
             Rare,
+            Star,
             NumTypes,
         }
 

@@ -82,7 +82,7 @@ namespace Ixrorio
 		public delegate void Achievement(string description, int points);
 		public static event Achievement OnAchievement;
 
-		public delegate void PowerupType(PowerupPickup.j pickup);
+		public delegate void PowerupType(PowerupPickup.PowerupType pickup);
 		public static event PowerupType OnPowerupType;
 
 		public delegate void Powerup(PowerupPickup pickup);
@@ -316,10 +316,10 @@ namespace Ixrorio
 		}
 
 		/// <summary>
-		/// Carries only the PowerupPickup.j value. TriggerPowerup carries the pickup instance
+		/// Carries only the PowerupPickup.PowerupType value. TriggerPowerup carries the pickup instance
 		/// itself.
 		/// </summary>
-		public static void TriggerPowerupType(PowerupPickup.j pickup)
+		public static void TriggerPowerupType(PowerupPickup.PowerupType pickup)
 		{
 			if (EventManager.OnPowerupType != null)
 			{

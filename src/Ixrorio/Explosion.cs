@@ -83,12 +83,12 @@ namespace Ixrorio
 		}
 
 		public void Explode() {
-			// With no GameManager the explosion still goes off; it is skipped only when the state
-			// is DISABLED.
+			// With no GameManager the explosion still goes off; it is skipped only while no game
+			// runs (state Menu).
 			if (GameManager.Singleton != null)
 			{
 				var State = GameManager.Singleton.State;
-				if (State == GameManager.GameState.DISABLED)
+				if (State == GameManager.GameState.Menu)
 				{
 					return;
 				}

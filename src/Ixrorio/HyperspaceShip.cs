@@ -251,7 +251,7 @@ public class HyperspaceShip : GameEnt {
 		
 		// Search range scales with projectile lifetime: lifetime 1 gives 20 units ahead.
 		float fireRange = 20f * weapon.lifetime;
-		GameEnt newTargetEnemy = GameEnt.FindNearestHyperspace(EntType.FireworkEnemy, Distance, Offset, true, movement.Depth-1f, movement.Depth+1f, 0f, fireRange, 40f);
+		GameEnt newTargetEnemy = GameEnt.FindNearestHyperspace(EntType.Enemy, Distance, Offset, true, movement.Depth-1f, movement.Depth+1f, 0f, fireRange, 40f);
 		if (newTargetEnemy == null) {
 			// Gates are targeted only when no enemy is found, at half range but any angle and a
 			// wider depth band.
@@ -358,7 +358,7 @@ public class HyperspaceShip : GameEnt {
 				if (data.movementTrajectory == Projectile.Movement.Homing) {
 					GameEnt target = null;
 					// First, try to seek a fresh enemy in the direction we are going.
-					target = GameEnt.FindNearestHyperspace(EntType.FireworkEnemy, Distance, Offset, true, movement.Depth-1f, movement.Depth+5f, 0f, 50f, 180f);
+					target = GameEnt.FindNearestHyperspace(EntType.Enemy, Distance, Offset, true, movement.Depth-1f, movement.Depth+5f, 0f, 50f, 180f);
 					if (target != null) {
 						data.SetHomingTarget(target.cachedTransform);
 					}

@@ -36,7 +36,7 @@ namespace Ixrorio
 		
 		private void MaybeAttack ()
 		{
-			GameEnt.EntType entType = GameEnt.EntType.EnemyShip;
+			GameEnt.EntType entType = GameEnt.EntType.Enemy;
 			// Searches only enemy ships within two depth units of the followed movement.
 			currentEnemy = GameEnt.FindNearestHyperspace(entType, followMovement.Distance, followMovement.Offset, true, followMovement.Depth - 2, followMovement.Depth + 2, 0, 40, 60);
 			if (currentEnemy != null) {
