@@ -1,24 +1,10 @@
 using System;
-using System.IO;
 using Ixrorio;
 using UnityEngine;
 using Xunit;
 
-public class GameManagerTests : IDisposable
+public class GameManagerTests : GameTest
 {
-    readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-
-    public GameManagerTests() {
-        Host.Reset();
-        Host.PersistentDataPath = dataPath;
-    }
-
-    public void Dispose() { Host.Reset(); }
-
-    static void Run(float seconds) {
-        for (float t = 0; t < seconds; t += 1 / 60f) Host.Step(1 / 60f);
-    }
-
     [Fact]
     public void ComboCountsEachHitAndResetsTwoSecondsAfterTheLastWithABonusEveryComboBonusHits() {
         GameManager gm = new GameObject("GameManager").AddComponent<GameManager>();
@@ -58,7 +44,7 @@ public class GameManagerTests : IDisposable
         // The count and the time of the last gift are kept for the next start.
         DateTime last = gm.LastFreeGift;
         Host.Reset();
-        Host.PersistentDataPath = dataPath;
+        Host.PersistentDataPath = DataPath;
         gm = new GameObject("GameManager").AddComponent<GameManager>();
         Assert.Equal(last, gm.LastFreeGift);
         Assert.Equal(last + TimeSpan.FromHours(6), gm.NextFreeGift);

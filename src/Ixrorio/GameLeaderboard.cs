@@ -109,10 +109,8 @@ namespace Ixrorio {
 
 			GK_Leaderboard l = GameCenterManager.GetLeaderboard("HighScore");
 
-			if (l != null) {
-				// Only index 0 is read, so the row that gets filled depends on which rank that
-				// entry carries, not on which request finished.
-				GK_Score s = l.GetScore(0, GK_TimeSpan.ALL_TIME, GK_CollectionType.GLOBAL);
+			for (int i = 0; l != null && i < ranks.Length; i++) {
+				GK_Score s = l.GetScore(ranks[i], GK_TimeSpan.ALL_TIME, GK_CollectionType.GLOBAL);
 
 				if (s != null && s.playerId != null && s.score != null) {
 					Transform t = GetScoreField(s.rank);

@@ -12,6 +12,7 @@ namespace Ixrorio {
 		protected override void Start () {
 			base.Start ();
 			entType = EntType.Hoop;
+			movement = GetComponent<EntMovement>();
 		}
 
 		protected override void OnTriggerEnter (Collider collider) {

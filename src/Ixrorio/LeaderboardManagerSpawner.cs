@@ -6,7 +6,7 @@ namespace Ixrorio
     /// Spawns the leaderboard manager once; later copies of this spawner, in any scene, leave the
     /// existing instance alone.
     /// </summary>
-    class LeaderboardManagerSpawner : MonoBehaviour 
+    public class LeaderboardManagerSpawner : MonoBehaviour 
     {
         public LeaderboardManager prefab = null;
 

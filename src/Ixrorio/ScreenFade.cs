@@ -45,7 +45,6 @@ namespace Ixrorio
 
         void Update()
         {
-            // beganStart is never set true, so the start fade never completes on its own.
             if (beganStart && Time.realtimeSinceStartup - beginStartTime > startDuration)
                 StartFadeCompleted();
 
@@ -78,6 +77,7 @@ namespace Ixrorio
                 // Switching off then on restarts the effect's animations from the beginning.
                 startEffect.SetActive(false);
                 startEffect.SetActive(true);
+                beganStart = true;
                 beginStartTime = CurrentTime;
             }
         }

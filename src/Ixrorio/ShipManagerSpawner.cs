@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Ixrorio
 {
-	class ShipManagerSpawner : MonoBehaviour
+	public class ShipManagerSpawner : MonoBehaviour
 	{
 		public ShipManager prefab;
 

@@ -25,7 +25,7 @@ public class TriangleWave : MonoBehaviour
 	 */
 	public static float ValueAt(float x) 
 	{
-		// Period 1, giving 1 at integer x and 0 at half-integers. Example: x = 0.25 gives 0.5.
+		// Period 1, giving 0 at integer x and 1 at half-integers. Example: x = 0.25 gives 0.5.
 		return Mathf.Abs((x + .5f - Mathf.Floor(x + .5f)) * 2 - 1);
 	}
 	

@@ -3,8 +3,7 @@ using UnityEngine;
 namespace ValroVio
 {
     /// <summary>
-    /// Spins the object at angleX/Y/Z degrees per second. Only positive rates start the spin, so a
-    /// purely negative rate never rotates it.
+    /// Spins the object at angleX/Y/Z degrees per second.
     /// </summary>
     public class RotatableObject: MonoBehaviour
     {
@@ -25,7 +24,7 @@ namespace ValroVio
 
         void Update ()
         {
-            if (angleX > 0 || angleY > 0 || angleZ > 0)
+            if (angleX != 0 || angleY != 0 || angleZ != 0)
             {
                 // Example: angleY = 90 at 60 fps adds 1.5 degrees each frame.
                 currentAngleX += angleX * Time.deltaTime;
@@ -38,7 +37,7 @@ namespace ValroVio
         }
 
         /// <summary>
-        /// Offsets are applied on the next Update, and only while some rate is positive.
+        /// Offsets are applied on the next Update, and only while some rate is set.
         /// </summary>
         public void AddDegrees (Vector3 angle)
         {

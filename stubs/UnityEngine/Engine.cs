@@ -286,12 +286,13 @@ namespace UnityEngine
             Each("Update");
             MonoBehaviour.RunInvokes();
             MonoBehaviour.RunCoroutines(false);
+            RunStarts();
             Each("LateUpdate");
             foreach (GameObject go in SceneObjects()) {
                 Camera cam = go.GetComponent<Camera>();
                 if (cam != null && cam.isActiveAndEnabled)
                     foreach (Component c in go.components.ToArray())
-                        if (c is MonoBehaviour && ((MonoBehaviour)c).enabled) Call(c, "OnPostRender");
+                        if (c is MonoBehaviour && ((MonoBehaviour)c).started && ((MonoBehaviour)c).enabled) Call(c, "OnPostRender");
             }
             MonoBehaviour.RunCoroutines(true);
 

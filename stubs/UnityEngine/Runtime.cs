@@ -99,6 +99,7 @@ namespace UnityEngine
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
 
         public static void CaptureScreenshot(string filename) {
+            Directory.CreateDirectory(persistentDataPath);
             File.WriteAllBytes(Path.Combine(persistentDataPath, filename), BlankPng);
         }
     }
