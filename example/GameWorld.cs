@@ -202,7 +202,8 @@ public static class GameWorld
         shipMovement = m;
         HyperspaceShip s = go.AddComponent<HyperspaceShip>();
         Ent(s);
-        s.health = 8;
+        s.health = 15;
+        s.nextDamageDelay = 1; // a moment of mercy after each hit
         s.anim = go.AddComponent<Animator>();
         s.shipAnchor = B.Obj("shipAnchor", go.transform).transform;
         s.weapon = Gun(go, "gun", Roster.MakeShot(T("shot"), Projectile.Movement.Straight, 80).gameObject, 0.25f);
@@ -333,7 +334,7 @@ public static class GameWorld
         homingShot = Shot("homingShot", Projectile.Movement.Homing, -30, 1);
 
         WarpShip d = Enemy<WarpShip>(T("drone"), WarpShip.Subtype.Drone, 2, 10, -8, 8, 1.5f);
-        d.weapon = Gun(d.gameObject, "gun", enemyShot, 1.2f);
+        d.weapon = Gun(d.gameObject, "gun", enemyShot, 1.5f);
         drone = d.transform;
 
         WarpShip h = Enemy<WarpShip>(T("heavyDrone"), WarpShip.Subtype.HeavyDrone, 4, 25, -6, 8, 1.8f);
@@ -414,12 +415,12 @@ public static class GameWorld
         }
         octopus = oc.transform;
 
-        HyperspaceBoss bo = Enemy<HyperspaceBoss>(T("boss"), WarpShip.Subtype.SpacePig, 25, 200, 0, 4, 3.5f);
+        HyperspaceBoss bo = Enemy<HyperspaceBoss>(T("boss"), WarpShip.Subtype.SpacePig, 15, 200, 0, 4, 3.5f);
         HyperspaceMovement bm = bo.GetComponent<HyperspaceMovement>();
         bm.followRange = 25;
-        bm.followDuration = 12;
+        bm.followDuration = 8;
         bo.avoidShips = false;
-        bo.fireDelay = 0.8f;
+        bo.fireDelay = 1.5f;
         bo.shootRange = 30;
         bo.maxShootOffset = 360;
         bo.weaponLeft = Gun(bo.gameObject, "leftGun", homingShot, 0.5f);
@@ -454,7 +455,7 @@ public static class GameWorld
         hp.damageOnImpact = false;
         hp.nextDamageDelay = float.MaxValue;
         hp.rewardPrefab = coin.transform;
-        hp.rewardCount = 8;
+        hp.rewardCount = 5;
         hoop = ho.transform;
     }
 
@@ -518,7 +519,7 @@ public static class GameWorld
             MakeTunnel("dronesA", 0, 3, null, Mix(), Z(50, 110, E(wave, 2, 2), E(snake, 1, 4))),
             MakeTunnel("dronesB", 0, 3, null, Mix(), Z(50, 110, E(wave, 2, 2), E(snake, 1, 4))),
             MakeTunnel("hoops", 1, 2, gates, Z(12, 80, E(hoop, 1, 0, false)), Z(20, 120, E(drone, 2), E(heavy, 1))),
-            MakeTunnel("bosses", 3, 2, null, Z(40, 50, E(wall, 1, 0, false)), Z(50, 160, E(octopus, 1, 5), E(boss, 1, 7))),
+            MakeTunnel("bosses", 5, 2, null, Z(40, 50, E(wall, 1, 0, false)), Z(50, 160, E(octopus, 1, 5), E(boss, 1, 7))),
         };
         tunnels[3].GetComponent<Tunnel>().GetComponentInChildren<HyperspaceGenerator>().zones[1].type = Zone.Type.BossFight;
         HyperspaceManager hm = B.Add<HyperspaceManager>("HyperspaceManager");

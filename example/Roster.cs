@@ -82,6 +82,7 @@ public static class Roster
         m.moveRange = 0;
         m.faceForward = speed > 0;
         m.speed = speed;
+        m.startDepth = m.targetDepth = 8; // the ship's depth, which the shot keeps
         Projectile p = go.AddComponent<Projectile>();
         p.movementTrajectory = kind;
         p.splashEffectPrefab = Splash;

@@ -38,6 +38,7 @@ public class ServicesTests : GameTest
             Assert.Contains("[UnityAnalytics] CustomEvent screen action=view, name=" + screen + "\n", printed);
         Assert.Contains("[UnityAnalytics] CustomEvent game action=start, name=, value=-1\n", printed);
         Assert.Contains("[UnityAnalytics] CustomEvent game action=gameover, name=, value=-1\n", printed);
+        Assert.Single(Host.Objects(), g => g.GetComponent<AnalyticsManager>() != null);
         // The score goes to no leaderboard in this build.
         Assert.DoesNotContain("[Social] ReportScore", printed);
         Assert.Contains("[UnityAnalytics] StartSDK YOUR_UNITY_ANALYTICS_PROJECT_ID", Printed(() => { Build.Add<UnityAnalyticsIntegration>("analytics"); Host.Step(1 / 60f); }));
@@ -90,6 +91,16 @@ public class ServicesTests : GameTest
         } finally {
             EventManager.OnSharedReplay -= onShared;
         }
+    }
+
+    [Fact]
+    public void ReplayStartedWhilePausedResumesTheRecordingRatherThanStartingAnother() {
+        Game.Start(DataPath);
+        Game.Run(0.1f);
+        GameManager gm = GameManager.Singleton;
+        Printed(() => { Everyplay.StopRecording(); gm.StartGame(); gm.PauseLevel(); });
+        string printed = Printed(gm.StartGame);
+        Assert.Equal(new[] { "[Everyplay] ResumeRecording" }, Array.FindAll(printed.Split('\n'), l => l.StartsWith("[Everyplay]")));
     }
 
     [Fact]

@@ -188,8 +188,8 @@ public class HyperspaceShip : GameEnt {
 			return;
 		}
 		
-		// Input handling
-		float newDirection = 0;
+		// Input handling: the touch direction set through SetMoveDirection, or the tilt
+		float newDirection = direction;
 		if (useAccelerometer) {
 			newDirection = Input.acceleration.x;
 		}
