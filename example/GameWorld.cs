@@ -202,7 +202,7 @@ public static class GameWorld
         shipMovement = m;
         HyperspaceShip s = go.AddComponent<HyperspaceShip>();
         Ent(s);
-        s.health = 15;
+        s.health = 12;
         s.nextDamageDelay = 1; // a moment of mercy after each hit
         s.anim = go.AddComponent<Animator>();
         s.shipAnchor = B.Obj("shipAnchor", go.transform).transform;
@@ -215,7 +215,6 @@ public static class GameWorld
         s.superWeapon.damage = 3;
         s.superWeapon.lifetime = 1.5f;
         s.shieldEffect = B.Obj("shieldEffect", go.transform);
-        s.shieldEffect.AddComponent<MeshRenderer>().sharedMaterial = Roster.Mat("shield");
 
         GameObject mg = B.Obj("magnet", go.transform);
         SphereCollider mc = mg.AddComponent<SphereCollider>();
@@ -341,12 +340,22 @@ public static class GameWorld
         h.weapon = Gun(h.gameObject, "gun", enemyShot, 1f);
         h.enableShield = true;
         h.shieldAttackDuration = 1.5f;
+        h.tweenDeath = true;
         heavy = h.transform;
 
         WarpShip a = Enemy<WarpShip>(T("asteroid"), WarpShip.Subtype.Asteroid, 3, 5, -15, 8, 2f);
         a.GetComponent<HyperspaceMovement>().followTarget = false;
         a.GetComponent<HyperspaceMovement>().torque = 15;
         a.avoidShips = false;
+        GameObject bits = T("asteroidBits");
+        for (int i = 0; i < 2; i++) {
+            WarpShip bit = Enemy<WarpShip>(B.Obj("bit" + i, bits.transform), WarpShip.Subtype.Asteroid, 1, 2, -15, 8, 1f);
+            HyperspaceMovement am = bit.GetComponent<HyperspaceMovement>();
+            am.followTarget = false;
+            am.torque = i == 0 ? -60 : 60;
+            bit.preallocated = bit.stayParented = true;
+        }
+        a.childrenOnDeath = bits.transform;
         asteroid = a.transform;
 
         GameObject blast = T("blast");

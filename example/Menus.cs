@@ -148,6 +148,7 @@ public static class Menus
         FreeGiftMenu f = Screen<FreeGiftMenu>("FreeGiftMenu");
         f.spinWheel = Wheel(f.transform);
         f.currencyAnchor = Bank(f.transform).currencyLabel.transform;
+        f.currencyAnchor.localPosition = new Vector3(0, 300, 0); // the won coins fly up to the balance
         Build.Fill(f);
     }
 
@@ -185,6 +186,7 @@ public static class Menus
             r.activeState = Build.Label("pointedSlot", slot.transform, coins[i] + " coins").transform;
             r.collectedPrefab = coinBurst;
             r.collectedEndPrefab = coinCollect;
+            r.collectDuration = 0.9f; // lands before the pool takes the flying coins back (1 s)
             sw.slots.Add(r);
         }
         return sw;
