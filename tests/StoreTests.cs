@@ -237,4 +237,87 @@ public class StoreTests : GameTest
         Assert.Equal(1, GameStore.Singleton.GetItemBalance("bunny"));
         Assert.Empty(Host.Exceptions);
     }
+
+    [Theory]
+    [InlineData(SwipeDetector.ScreenTarget.Top, 640, 700, 640, 600)]
+    [InlineData(SwipeDetector.ScreenTarget.Bottom, 640, 20, 640, 100)]
+    [InlineData(SwipeDetector.ScreenTarget.Left, 20, 360, 200, 360)]
+    [InlineData(SwipeDetector.ScreenTarget.Right, 1260, 360, 1100, 360)]
+    [InlineData(SwipeDetector.ScreenTarget.Center, 640, 360, 640, 500)]
+    public void ASwipeStartsOnlyInsideItsScreenBand(SwipeDetector.ScreenTarget target, float inX, float inY, float outX, float outY) {
+        Host.SetScreen(1280, 720);
+        SwipeDetector swipe = new GameObject("swipe").AddComponent<SwipeDetector>();
+        swipe.screenTarget = target;
+        int started = 0;
+        swipe.OnSwipeStarted = () => started++;
+        foreach (Vector3 at in new[] { new Vector3(outX, outY), new Vector3(inX, inY) }) {
+            Host.SetMouse(true, at);
+            Run(0.05f);
+            Host.SetMouse(false, at);
+            Run(0.05f);
+        }
+        Assert.Equal(1, started);
+    }
+
+    [Theory]
+    [InlineData(-250, 0, 0.6f, 2)]
+    [InlineData(-250, 100, 0, 1)]
+    [InlineData(-1000, 0, 0, 19)]
+    [InlineData(250, 0, 0, 0)]
+    public void ASwipeHeldTooLongOrDriftingOffTheLineGetsNoMomentumAndTheListStopsAtItsEnds(float dx, float dy, float hold, int ship) {
+        Game.Start(DataPath);
+        Game.Run(3);
+        OpenShipStore();
+        Swipe(dx < 0 ? 1200 : 100, dx, 5, hold, dy);
+        Game.Run(0.5f);
+        Assert.Equal(ship, List.CurrentSelection);
+    }
+
+    [Fact]
+    public void APaidMarketPurchaseUnlocksTheShipMakesItCurrentAndUnblocksTheStore() {
+        Game.Start(DataPath);
+        Game.Run(3);
+        OpenShipStore();
+        Swipe(800, -250, 5, 0.6f);
+        Billing.Pays = true;
+        try {
+            Assert.Contains("[Billing] purchase of viking paid", Printed(() => Game.Click("buyButton")));
+        } finally {
+            Billing.Pays = false;
+        }
+        Assert.Equal("viking", CurrentShip);
+        Assert.Equal("2:20", Text("shipsCollected"));
+        Assert.True(Shown("selectButton") && Takes("selectButton") && !Shown("locked") && !Shown("purchaseBg"));
+        Game.Run(6.5f);
+        Assert.True(Takes("selectButton"));
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
+    public void APrizeShipAlreadyOwnedIsNotGivenAgainButStillCosts() {
+        Game.Start(DataPath);
+        Game.Run(3);
+        foreach (ShipAttributes a in Game.Find("attributes").GetComponents<ShipAttributes>()) a.prizeChance = a.id == "bunny" ? 1 : 0;
+        GameStore.Singleton.GiveItem("bunny", 1, "win_prize");
+        GameStore.Singleton.GiveItem("currency_coin", 450, "pickup");
+        Game.Load("WinPrizeMenu");
+        string printed = Printed(() => Game.Click("buyButton"));
+        Assert.DoesNotContain("give", printed);
+        Assert.Equal("bunny", CurrentShip);
+        Assert.Equal(250, Coins);
+    }
+
+    [Fact]
+    public void ANewBalanceDuringACountWaitsTheDelayAgainThenCountsOnFromTheShownValue() {
+        Game.Start(DataPath);
+        Game.Run(3);
+        GameStore.Singleton.GiveItem("currency_coin", 100, "pickup");
+        Game.Run(0.5f + 10 / 60f);
+        string shown = Text("coinsLabel");
+        GameStore.Singleton.TakeItem("currency_coin", 95, "pickup");
+        Game.Run(0.45f);
+        Assert.Equal(shown, Text("coinsLabel"));
+        Game.Run(1);
+        Assert.Equal("5", Text("coinsLabel"));
+    }
 }

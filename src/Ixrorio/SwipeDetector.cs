@@ -51,8 +51,8 @@ namespace Ixrorio {
 				bottomRight = new Vector2(Screen.width,Screen.height - halfArea.y);
 				break;
 			case ScreenTarget.Bottom:
-				topLeft = new Vector2(0,0);
-				bottomRight = new Vector2(Screen.width,halfArea.y);
+				topLeft = new Vector2(0,halfArea.y);
+				bottomRight = new Vector2(Screen.width,0);
 				break;
 			case ScreenTarget.Center:
 				// topLeft holds the highest y and bottomRight the lowest, matching Unity screen
