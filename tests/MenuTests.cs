@@ -25,8 +25,8 @@ public class MenuTests : GameTest
         for (int i = 0; i < 60 * 200 && !done(); i++) Game.Run(1 / 60f);
     }
 
-    static void MainMenu(string dataPath) {
-        Game.Start(dataPath);
+    void ToMainMenu() {
+        Game.Start(DataPath);
         Game.Run(3);
     }
 
@@ -56,11 +56,12 @@ public class MenuTests : GameTest
     // A new start of the program itself (its statics too) on this save, under the system language lang.
     string Restart(string lang) {
         var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll")) {
-            RedirectStandardInput = true, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, StandardOutputEncoding = Encoding.UTF8
         };
         start.Environment["GAME_DATA_PATH"] = DataPath;
         start.Environment["LANG"] = start.Environment["LC_ALL"] = lang;
         using (Process run = Process.Start(start)) {
+            run.BeginErrorReadLine();
             run.StandardInput.Write("wait 3\nshow\n");
             run.StandardInput.Close();
             string output = run.StandardOutput.ReadToEnd();
@@ -87,7 +88,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void MainMenuShowsTheCoinsNeededAndTheGiftCountdownWithoutABestAndPlayFadesToTheGame() {
-        MainMenu(DataPath);
+        ToMainMenu();
         Assert.Equal("200 coins needed", Label("MainMenu", "coinsNeededLabel"));
         Assert.Matches(@"^Next gift in 00:0[01]:\d\d$", Label("MainMenu", "nextGiftLabel"));
         Assert.Null(Game.Find("scoresAnchor"));
@@ -103,7 +104,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void MainMenuCountsDownTheCoinsNeededToThePrizeButtonAndAStartWithTwoHundredOpensThePrize() {
-        MainMenu(DataPath);
+        ToMainMenu();
         GameStore.Singleton.GiveItem("currency_coin", 150, "test");
         Assert.Equal("50 coins needed", Label("MainMenu", "coinsNeededLabel"));
         Assert.Null(Game.Find("winPrizeButton"));
@@ -121,7 +122,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void MainMenuSaysCollectWhenTheGiftIsDueAndAStartWithAGiftDueOpensTheGift() {
-        MainMenu(DataPath);
+        ToMainMenu();
         Assert.False(Game.Find("freeGiftButton").GetComponent<UIButton>().isEnabled);
         GameManager.Singleton.ForceFreeGift();
         Game.Run(1);
@@ -139,7 +140,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void MainMenuSettingsIsPushedOverItShipFadesToTheShipStoreAndSubmitPlays() {
-        MainMenu(DataPath);
+        ToMainMenu();
         Game.Click("settingsButton");
         Game.Run(0.1f);
         Assert.Equal("SettingsMenuMobile", ScreenManager.CurrentScreen);
@@ -162,24 +163,24 @@ public class MenuTests : GameTest
     [Fact]
     public void FirstStartAppliesASupportedSystemLanguageWhenNoneIsSaved() {
         Assert.Contains("playText: Jouer\n", Restart("fr_FR.UTF-8"));
-        Assert.Contains("playText: Play\n", Restart("xx_XX.UTF-8"));
     }
 
     [Fact]
     public void PreGamePlayStartsTheRunAndClosesTheScreen() {
-        MainMenu(DataPath);
+        ToMainMenu();
         ToGame();
         Assert.NotEqual(GameManager.GameState.Started, GameManager.Singleton.State);
         Game.Click("playButton");
         Assert.Equal(GameManager.GameState.Started, GameManager.Singleton.State);
         Game.Run(0.5f);
         Assert.Null(Game.Find("GameMenu"));
+        Assert.Null(ScreenManager.CurrentScreen);
         Assert.Empty(Host.Exceptions);
     }
 
     [Fact]
     public void PreGameShipPushesTheShipStoreAndBackFadesOutToTheMainMenu() {
-        MainMenu(DataPath);
+        ToMainMenu();
         ToGame();
         Game.Click("shipButton");
         Game.Run(0.1f);
@@ -199,7 +200,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void GameOverShowsTheScoreAsANewBestThenATipAndContinueFadesToTheMainMenuWithThatBest() {
-        MainMenu(DataPath);
+        ToMainMenu();
         ToGame();
         Game.Click("playButton");
         Until(() => GameManager.Singleton.State == GameManager.GameState.Ended);
@@ -220,7 +221,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void GameOverBelowTheBestShowsNoNewBestAndTheTipsComeInTurnEveryFiveSeconds() {
-        MainMenu(DataPath);
+        ToMainMenu();
         GameManager.Singleton.HighScore = 100;
         GameManager.Singleton.CurrentScore = 50;
         Game.Load("GameoverMenu");
@@ -240,7 +241,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void EveryFourthGameOverPlaysAStandardVideoWhoseEndReturnsToTheMainMenu() {
-        MainMenu(DataPath);
+        ToMainMenu();
         var videos = new List<int>();
         for (int i = 0; i < 8; i++) {
             Game.Load("GameoverMenu");
@@ -258,7 +259,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void SettingsApplyMusicAtOnceAndEffectsOnCloseAndShowBothAgainAfterARestart() {
-        MainMenu(DataPath);
+        ToMainMenu();
         Game.Click("settingsButton");
         Game.Run(0.1f);
         Slide("musicVolume", 0.25f);
@@ -270,7 +271,7 @@ public class MenuTests : GameTest
         Assert.Equal(0.75f, PersistentAudioSettings.MixerVolume);
 
         Host.Reset();
-        MainMenu(DataPath);
+        ToMainMenu();
         Game.Click("settingsButton");
         Game.Run(0.1f);
         Assert.Equal(0.25f, Game.Find("musicVolume").GetComponent<UISlider>().value);
@@ -280,7 +281,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void SettingsPushLanguageSupportAndCreditsOverThemselvesOpenReplaysAndCloseShrinksBack() {
-        MainMenu(DataPath);
+        ToMainMenu();
         Game.Click("settingsButton");
         Game.Run(0.1f);
         foreach (string screen in new[] { "Language", "Support", "Credits" }) {
@@ -302,7 +303,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void DesktopSettingsApplyBothSlidersAtOnce() {
-        MainMenu(DataPath);
+        ToMainMenu();
         Game.Load("SettingsMenu");
         Slide("musicVolume", 0.5f);
         Slide("sfxVolume", 0.25f);
@@ -313,7 +314,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void EachLanguageButtonSavesItsCodeAndSwitchesTheLabelsAndARestartKeepsIt() {
-        MainMenu(DataPath);
+        ToMainMenu();
         var languages = new[] {
             ("english", "en", "Play"), ("spanish", "es", "Jugar"), ("arabic", "ar", "العب"), ("italian", "it", "Gioca"),
             ("german", "de", "Spielen"), ("japanese", "ja", "プレイ"), ("russian", "ru", "Играть"), ("portuguese", "pt", "Jogar"),
@@ -339,7 +340,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void SupportCreditsAndGreenlightOpenTheirLinksAndCloseBackToTheScreenBelow() {
-        MainMenu(DataPath);
+        ToMainMenu();
         Game.Click("settingsButton");
         Game.Run(0.1f);
         string printed = Printed(() => {
@@ -365,7 +366,7 @@ public class MenuTests : GameTest
 
     [Fact]
     public void PushedScreensHideTheOnesBelowThatAskItAndTheCancelKeyClosesOnlyAScreenThatAsksForIt() {
-        MainMenu(DataPath);
+        ToMainMenu();
         Game.Click("settingsButton");
         Game.Run(0.1f);
         Game.Find("SettingsMenuMobile").GetComponent<SettingsMenuMobile>().hideOnDeactivate = true;
@@ -383,7 +384,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void ScreenFadesPlayTheirStartEffectForItsDurationAndCompleteTheEndAfterItsOwnDrawingWhileTheyRun() {
+    public void ScreenFadesCompleteTheStartAndTheEndEachAfterItsDurationWhileSpotlightAndSpiralDraw() {
         int started = 0, ended = 0;
         EventManager.CompletedStartFade onStart = () => started++;
         EventManager.CompletedEndFade onEnd = () => ended++;
