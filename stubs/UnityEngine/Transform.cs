@@ -13,7 +13,7 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
-        public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
+        public Quaternion localRotation { get { return localRot; } set { localRot = Quaternion.Normalize(value); } }
         public Vector3 localScale { get { return localScl; } set { localScl = value; } }
 
         public Vector3 lossyScale {
@@ -21,7 +21,7 @@ namespace UnityEngine
         }
         public Quaternion rotation {
             get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
-            set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+            set { localRot = Quaternion.Normalize(parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value); }
         }
         public Vector3 position {
             get { return parentTransform == null ? localPos : parentTransform.TransformPoint(localPos); }
