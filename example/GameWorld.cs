@@ -369,7 +369,7 @@ public static class GameWorld
         Roster.Effect(blast);
         WarpShip br = Enemy<WarpShip>(T("barrel"), WarpShip.Subtype.Barrel, 1, 5, 0, 8, 1.5f);
         br.GetComponent<HyperspaceMovement>().followTarget = false;
-        br.destroyedPrefab = blast.transform;
+        br.destroyedPrefab = br.sideDestroyedPrefab = blast.transform; // shots from behind kill "from the side" (world left)
         br.avoidShips = false;
         barrel = br.transform;
 
@@ -384,7 +384,7 @@ public static class GameWorld
         WarpShip fodder = Enemy<WarpShip>(T("fodder"), WarpShip.Subtype.Fodder, 1, 5, 0, 0, 1.5f);
         fodder.weapon = Gun(fodder.gameObject, "gun", enemyShot, 2f);
         wave = MakeFormation("wave", fodder, "f f f f\n f f f", 32, -6, false);
-        wall = MakeFormation("wall", fodder, "fffff", 15, -4, true);
+        wall = MakeFormation("wall", fodder, "fffff", 25, -4, true); // spaced so that their shots miss each other
 
         Snake sn = Enemy<Snake>(T("snake"), WarpShip.Subtype.Snake, 6, 40, -6, 8, 1.5f);
         sn.amplitude = 10;

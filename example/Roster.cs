@@ -75,6 +75,8 @@ public static class Roster
         Rigidbody rb = go.AddComponent<Rigidbody>();
         rb.isKinematic = true;
         rb.useGravity = false;
+        if (speed > 0) go.layer = 8; // the player's shots: their layer ignores itself, so a volley's shots don't hit each other
+        Physics.IgnoreLayerCollision(8, 8);
         go.AddComponent<MeshRenderer>().sharedMaterial = Mat(go.name);
         go.AddComponent<TrailRenderer>().time = 0.2f;
         go.AddComponent<RestartTrail>();
@@ -88,6 +90,7 @@ public static class Roster
         p.splashEffectPrefab = Splash;
         p.targetForce = 2;
         p.targetLag = 0.25f;
+        p.nextDamageDelay = float.MaxValue; // not worn down by what it hits: it dies by its own impact, crediting its owner
         return p;
     }
 

@@ -339,6 +339,14 @@ namespace Ixrorio
             ScreenManager.PushScreen("PauseMenu");
         }
 
+        // "Game" is never on the screen stack, so the HUD takes touches again whenever a screen
+        // over it closes; the super weapon button stays off until charged.
+        protected override void OnPopScreen(string screenName, string prevScreenName)
+        {
+            ActivateScreen(true);
+            hyperspaceSuperWeaponButton.collider.enabled = hyperspaceSuperWeaponButton.state != UIButtonColor.State.Disabled;
+        }
+
         /// <summary>
         /// Handle game start event.
         /// </summary>

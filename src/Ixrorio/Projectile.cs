@@ -129,7 +129,7 @@ namespace Ixrorio
 								// the speed is lost each frame. A frame longer than targetLag
 								// makes the factor negative.
 								hyperspaceVelocity *= (1-Time.deltaTime/targetLag);
-								hyperspaceVelocity += targetForce * movement.OffsetFromTarget();
+								hyperspaceVelocity += targetForce * movement.OffsetFrom(homingTargetMovement);
 								movement.Offset += hyperspaceVelocity * Time.deltaTime;
 							} else {
 								Vector3 delta = homingTarget.position - cachedTransform.position;

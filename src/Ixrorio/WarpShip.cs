@@ -300,7 +300,7 @@ namespace Ixrorio {
 			int shipCount = ships.Count;
 			for (int c = 0; c < shipCount; c++) {
 				WarpShip ship = ships[c];
-				if (ship == this) { continue; }
+				if (ship == this || !ship.gameObject.activeInHierarchy) { continue; }
 				float d1 = movement.Depth - ship.movement.Depth;
 				float d2 = movement.DisplacementFrom(ship.movement); 
 				// Only ships at about the same depth (within 1) and within 20 along the tunnel
@@ -329,7 +329,7 @@ namespace Ixrorio {
 				// Fires only when the target is in front of the way the ship faces and its
 				// distance lies between minShootDistance and shootRange.
 				if (d * flipFacing < 0 && ad > minShootDistance && ad < shootRange) {
-					float offsetFrom = movement.OffsetFromTarget();
+					float offsetFrom = Mathf.Abs(movement.OffsetFromTarget());
 					if (offsetFrom <= maxShootOffset) {
 						PrepareWeaponFire();
 					}
@@ -388,7 +388,7 @@ namespace Ixrorio {
 				string label = SmartLocalization.LanguageManager.Instance.GetTextValue("CriticalHitLabel");
 				ShowEmote(label);
 				StartDestroyCountdown(1);
-				TakeDamage(1, attacker);
+				OnDamage(1, attacker);
 			}
 
 			if (anim != null) {

@@ -106,6 +106,13 @@ namespace UnityEngine
             ignored.Add(Tuple.Create(collider2, collider1));
         }
 
+        // The project's layer collision matrix: layers whose colliders never meet.
+        static readonly HashSet<int> ignoredLayers = new HashSet<int>();
+
+        public static void IgnoreLayerCollision(int layer1, int layer2) { ignoredLayers.Add(LayerPair(layer1, layer2)); }
+
+        static int LayerPair(int layer1, int layer2) { return Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2); }
+
         public static Collider[] OverlapSphere(Vector3 position, float radius) {
             return colliders.FindAll(c => c.Live && !c.transform.root.gameObject.asset && (c.Center - position).magnitude < c.Radius + radius).ToArray();
         }
@@ -124,7 +131,8 @@ namespace UnityEngine
                     Collider a = live[i], b = live[j];
                     if ((object)attached[i] == attached[j] || (attached[i] == null && attached[j] == null)) continue;
                     var pair = Tuple.Create(a, b);
-                    if (ignored.Contains(pair) || (a.Center - b.Center).magnitude >= a.Radius + b.Radius) continue;
+                    if (ignored.Contains(pair) || ignoredLayers.Contains(LayerPair(a.gameObject.layer, b.gameObject.layer))
+                        || (a.Center - b.Center).magnitude >= a.Radius + b.Radius) continue;
                     now.Add(pair);
                     if (!touching.Contains(pair)) entered.Add(pair);
                 }
