@@ -42,6 +42,8 @@ public static class GameWorld
         PreGame();
         Ents();
         Tunnels();
+        // The templates' ents live in pools: GameEnt.RestartAll leaves them to their pools.
+        foreach (GameEnt e in templates.GetComponentsInChildren<GameEnt>(true)) e.preallocated = true;
     }
 
     static GameObject T(string name) { return B.Obj(name, templates); }

@@ -91,6 +91,7 @@ public static class Roster
         p.targetForce = 2;
         p.targetLag = 0.25f;
         p.nextDamageDelay = float.MaxValue; // not worn down by what it hits: it dies by its own impact, crediting its owner
+        p.preallocated = true; // a pool's shot: GameEnt.RestartAll leaves it to its pool
         return p;
     }
 

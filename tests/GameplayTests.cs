@@ -27,8 +27,6 @@ public class GameplayTests : GameTest
         ShipManager.Singleton.CurrentShipIndex = shipIndex;
         Game.Click("playButton");
         Until(() => GameManager.Singleton.State == GameManager.GameState.Started);
-        // the pooled shots that the start's GameEnt.RestartAll set flying with no owner (reported), put back
-        foreach (Projectile p in GameEnt.sEnts.OfType<Projectile>().ToArray()) p.gameObject.SetActive(false);
         return HyperspaceShip.Singleton;
     }
 
