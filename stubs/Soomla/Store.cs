@@ -65,13 +65,7 @@ namespace Soomla.Store {
         }
 
         public static void GiveItem(string itemId, int amount) {
-            VirtualItem item = Find(itemId);
-            VirtualCurrencyPack pack = item as VirtualCurrencyPack;
-            if (pack != null) {
-                GiveItem(pack.CurrencyItemId, pack.CurrencyAmount * amount);
-                return;
-            }
-            SetBalance(item, GetItemBalance(itemId) + amount);
+            SetBalance(Find(itemId), GetItemBalance(itemId) + amount);
         }
 
         public static void TakeItem(string itemId, int amount) {

@@ -28,14 +28,8 @@ namespace Soomla.Store {
     }
 
     public class VirtualCurrencyPack : PurchasableVirtualItem {
-        public int CurrencyAmount;
-        public string CurrencyItemId;
-
-        public VirtualCurrencyPack(string name, string description, string itemId, int currencyAmount, string currencyItemId, PurchaseType purchaseType)
-            : base(name, description, itemId, purchaseType) {
-            CurrencyAmount = currencyAmount;
-            CurrencyItemId = currencyItemId;
-        }
+        public VirtualCurrencyPack(string name, string description, string itemId, PurchaseType purchaseType)
+            : base(name, description, itemId, purchaseType) { }
     }
 
     public abstract class VirtualGood : PurchasableVirtualItem {
@@ -72,11 +66,6 @@ namespace Soomla.Store {
     public class PurchaseWithVirtualItem : PurchaseType {
         public string TargetItemId;
         public int Amount;
-
-        public PurchaseWithVirtualItem(string targetItemId, int amount) {
-            TargetItemId = targetItemId;
-            Amount = amount;
-        }
     }
 
     public class MarketItem {
