@@ -1,8 +1,8 @@
+// What the scene builders share: objects, prefabs and the widgets a screen reads.
 using System;
 using System.Reflection;
 using UnityEngine;
 
-// What the scene builders share: objects, prefabs and the widgets a screen reads.
 public static class Build
 {
     public static GameObject Obj(string name, Transform parent = null, Vector3 localPosition = default(Vector3)) {

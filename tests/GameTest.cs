@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using Ixrorio;
+using PathologicalGames;
 using UnityEngine;
 
 // Each test starts from an empty engine with its own save folder.
@@ -17,6 +20,38 @@ public abstract class GameTest : IDisposable
 
     protected static void Run(float seconds) {
         for (float t = 0; t < seconds; t += 1 / 60f) Host.Step(1 / 60f);
+    }
+
+    protected static void Until(Func<bool> done, float seconds = 200) {
+        for (int i = (int)(seconds * 60); i > 0 && !done(); i--) Game.Run(1 / 60f);
+    }
+
+    protected static void Press(string key) {
+        Game.Key(key);
+        Game.Run(1 / 60f);
+        Game.Unkey(key);
+    }
+
+    protected static bool Shown(string name) { return Game.Find(name) != null; }
+
+    // A template of the game world spawned as its tunnel spawns it, some way ahead of the ship.
+    protected static T Place<T>(string name, float ahead, float offset = 0) where T : Component {
+        HyperspaceShip ship = HyperspaceShip.Singleton;
+        Transform prefab = Host.Objects().First(go => go.name == name && go.transform.parent != null && go.transform.parent.name == "templates").transform;
+        Transform t = PoolManager.Pools["ents"].Spawn(prefab);
+        GameEnt e = t.GetComponent<GameEnt>();
+        if (e != null) e.Restart();
+        HyperspaceMovement m = t.GetComponent<HyperspaceMovement>();
+        if (m == null) t.position = ship.movement.CoordinatesToPosition(ship.Distance + ahead, offset, ship.movement.Depth);
+        else {
+            m.target = ship.movement;
+            m.Offset = offset;
+            m.Distance = ship.Distance + ahead;
+            m.Initialize();
+        }
+        Formation f = t.GetComponent<Formation>();
+        if (f != null) f.Restart(true);
+        return t.GetComponent<T>();
     }
 
     // What the stand-ins print while the action runs.

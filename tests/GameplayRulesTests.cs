@@ -30,40 +30,11 @@ public class GameplayRulesTests : GameTest
             if (e != Ship && e.Type != GameEnt.EntType.Projectile) e.gameObject.SetActive(false);
     }
 
-    // A template of the game world spawned as its tunnel spawns it, some way ahead of the ship.
-    static T Place<T>(string name, float ahead, float offset = 0) where T : Component {
-        Transform prefab = Host.Objects().First(go => go.name == name && go.transform.parent != null && go.transform.parent.name == "templates").transform;
-        Transform t = PoolManager.Pools["ents"].Spawn(prefab);
-        GameEnt e = t.GetComponent<GameEnt>();
-        if (e != null) e.Restart();
-        HyperspaceMovement m = t.GetComponent<HyperspaceMovement>();
-        if (m == null) t.position = Ship.movement.CoordinatesToPosition(Ship.Distance + ahead, offset, Ship.movement.Depth);
-        else {
-            m.target = Ship.movement;
-            m.Offset = offset;
-            m.Distance = Ship.Distance + ahead;
-            m.Initialize();
-        }
-        Formation f = t.GetComponent<Formation>();
-        if (f != null) f.Restart(true);
-        return t.GetComponent<T>();
-    }
-
     static PowerupPickup Powerup(Type type) {
         PowerupPickup p = Place<PowerupPickup>("powerup", 6);
         p.randomize = false;
         p.type = type;
         return p;
-    }
-
-    static void Until(Func<bool> done, float seconds = 5) {
-        for (int i = (int)(seconds * 60); i > 0 && !done(); i--) Game.Run(1 / 60f);
-    }
-
-    static void Press(string key) {
-        Game.Key(key);
-        Game.Run(1 / 60f);
-        Game.Unkey(key);
     }
 
     static IEnumerable<GameEnt> Live(string name) {
@@ -93,10 +64,10 @@ public class GameplayRulesTests : GameTest
         Assert.Empty(Live("superShot"));
 
         Place<WarpShip>("drone", 15);
-        Until(() => Gm.Combo == 1);
+        Until(() => Gm.Combo == 1, 5);
         Assert.Equal("1", hud.comboCounter.text);
         Assert.False(hud.hyperspaceSuperWeaponButton.collider.enabled);
-        Until(() => Gm.Combo == 2);
+        Until(() => Gm.Combo == 2, 5);
         Assert.Equal(0.25f, hud.screenFlash.alpha);
         Assert.Equal(1f, meter.ValueF);
         Assert.True(hud.hyperspaceSuperWeaponButton.collider.enabled);
@@ -111,7 +82,7 @@ public class GameplayRulesTests : GameTest
         Assert.False(hud.hyperspaceSuperWeaponButton.collider.enabled);
         Game.Run(0.5f);
         Assert.Equal(12, Live("superShot").Count());
-        Until(() => Time.timeScale > 0.6f);
+        Until(() => Time.timeScale > 0.6f, 5);
         Assert.InRange(Time.time - slowed, 0.75f, 0.8f);
         Assert.Empty(Host.Exceptions);
     }
@@ -380,7 +351,7 @@ public class GameplayRulesTests : GameTest
     public void HitsLowerHealthTheShieldTakesOneAndAtZeroTheGameIsOverWithTheHighScoreKept() {
         Alone();
         Place<WarpShip>("drone", 15);
-        Until(() => Gm.CurrentScore == 10);
+        Until(() => Gm.CurrentScore == 10, 5);
         PowerupPickup shield = Powerup(Type.ShipShield);
         Until(() => shield.Collected, 1);
         Ship.health = 2;

@@ -9,10 +9,6 @@ using Zone = Ixrorio.HyperspaceGenerator.Zone;
 
 public class GameplayTests : GameTest
 {
-    static void Until(Func<bool> done) {
-        for (int i = 0; i < 60 * 100 && !done(); i++) Game.Run(1 / 60f);
-    }
-
     static void Frames(int n, Action each) {
         for (int i = 0; i < n; i++) {
             Game.Run(1 / 60f);
@@ -29,21 +25,6 @@ public class GameplayTests : GameTest
         Until(() => GameManager.Singleton.State == GameManager.GameState.Started);
         return HyperspaceShip.Singleton;
     }
-
-    // An ent from the game world's templates, spawned as a tunnel spawns it, `ahead` of the ship.
-    static T Place<T>(string template, float ahead, float offset = 0) where T : Component {
-        Transform prefab = Host.Objects().First(go => go.name == template && go.transform.parent != null && go.transform.parent.name == "templates").transform;
-        Transform t = PoolManager.Pools["ents"].Spawn(prefab);
-        t.GetComponent<GameEnt>().Restart();
-        HyperspaceMovement m = t.GetComponent<HyperspaceMovement>();
-        m.target = HyperspaceShip.Singleton.movement;
-        m.Offset = offset;
-        m.Distance = HyperspaceShip.Singleton.Distance + ahead;
-        m.Initialize();
-        return t.GetComponent<T>();
-    }
-
-    static bool Shown(string name) { return Game.Find(name) != null; }
 
     static Projectile[] Shots(GameEnt owner) {
         return GameEnt.sEnts.OfType<Projectile>().Where(p => p.gameObject.activeInHierarchy && p.owner == owner.collider).ToArray();

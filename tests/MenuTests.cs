@@ -21,10 +21,6 @@ public class MenuTests : GameTest
         return new[] { "Tip1", "Tip2", "Tip3", "Tip4" }.Select(LanguageManager.Instance.GetTextValue).ToArray();
     }
 
-    static void Until(Func<bool> done) {
-        for (int i = 0; i < 60 * 200 && !done(); i++) Game.Run(1 / 60f);
-    }
-
     void ToMainMenu() {
         Game.Start(DataPath);
         Game.Run(3);
@@ -45,12 +41,6 @@ public class MenuTests : GameTest
         Assert.True(Game.Click("closeButton"));
         Game.Run(0.5f);
         Assert.Equal(below, ScreenManager.CurrentScreen);
-    }
-
-    static void Press(string key) {
-        Game.Key(key);
-        Game.Run(1 / 60f);
-        Game.Unkey(key);
     }
 
     // A new start of the program itself (its statics too) on this save, under the system language lang.

@@ -9,7 +9,6 @@ using Xunit;
 public class StoreTests : GameTest
 {
     static string Text(string name) { return Game.Find(name).GetComponent<UILabel>().text; }
-    static bool Shown(string name) { return Game.Find(name) != null; }
     static bool Takes(string name) { return Game.Find(name).GetComponent<Collider>().enabled; }
     static int Coins { get { return GameStore.Singleton.GetItemBalance("currency_coin"); } }
 
