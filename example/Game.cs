@@ -18,7 +18,6 @@ public static class Game
         Host.PersistentDataPath = dataPath ?? Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Path.Combine(AppContext.BaseDirectory, "save");
         Host.Seed = seed;
         StoreEvents.OnSoomlaStoreInitialized += () => storeReady = true;
-        GameCenterManager.SetScores("HighScore", new GK_Score("Ace", 5000, 1), new GK_Score("Nova", 2500, 2), new GK_Score(GameCenterManager.LocalPlayerId, 300, 7));
         Scenes.Register();
         Host.LoadScene("IntroMenu");
     }
@@ -116,7 +115,7 @@ public static class Game
         foreach (GameObject go in Host.Objects().Where(go => go.activeInHierarchy)) {
             UILabel label = go.GetComponent<UILabel>();
             UnityEngine.UI.Text text = go.GetComponent<UnityEngine.UI.Text>();
-            if (label != null) s.Append("\n  " + go.name + ": " + label.text);
+            if (label != null && label.text != "") s.Append("\n  " + go.name + ": " + label.text);
             if (text != null) s.Append("\n  " + go.name + ": " + text.text);
             UIProgressBar bar = go.GetComponent<UIProgressBar>();
             if (bar != null) s.Append("\n  " + go.name + ": " + N(bar.value, "0.00"));

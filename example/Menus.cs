@@ -36,6 +36,7 @@ public static class Menus
 
     public static void Intro() {
         Build.Label("title", Screen<IntroMenu>("IntroMenu").transform, "Ixrorio");
+        Build.Add<UnityAnalyticsIntegration>("UnityAnalytics");
     }
 
     public static void MainScreen() {

@@ -106,12 +106,13 @@ public class ServicesTests : GameTest
     [Fact]
     public void LeaderboardPanelSignsInAndFillsThePlayersRowAndEachRankedRow() {
         Game.Start(DataPath);
+        GameCenterManager.SetScores("HighScore", new GK_Score("Ace", 5000, 1), new GK_Score("Nova", 2500, 2), new GK_Score(GameCenterManager.LocalPlayerId, 300, 7));
         bool signedIn = Social.localUser.authenticated;
         string printed = Printed(() => Game.Load("MainMenu"));
         Assert.Equal(!signedIn, printed.Contains("[Social] Authenticate"));
         Assert.Contains("[GameCenter] LoadCurrentPlayerScore HighScore", printed);
-        Assert.Contains("[GameCenter] LoadScore HighScore from 1 count 1", printed);
-        Assert.Contains("[GameCenter] LoadScore HighScore from 2 count 2", printed);
+        Assert.Contains("[GameCenter] LoadScore HighScore from 1 to 1", printed);
+        Assert.Contains("[GameCenter] LoadScore HighScore from 2 to 2", printed);
         Assert.Null(Game.Find("loginInstructions"));
         Assert.Equal("LocalPlayer 300 7", Row("you"));
         Assert.Equal("Ace 5000 1", Row("first"));
@@ -122,6 +123,8 @@ public class ServicesTests : GameTest
     [Fact]
     public void LeaderboardPanelBlanksRowsThatGetNoEntryAndThePlayersRowWhenItsScoreFailsToLoad() {
         Game.Start(DataPath);
+        Game.Load("MainMenu");
+        Assert.Equal(new[] { "  ", "  ", "  " }, new[] { Row("first"), Row("second"), Row("you") });
         GameCenterManager.SetScores("HighScore", new GK_Score("Ace", 5000, 1), new GK_Score("Zed", 10, 3));
         Game.Load("MainMenu");
         Assert.Equal("Ace 5000 1", Row("first"));

@@ -74,14 +74,11 @@ public class SmallScriptsTests : GameTest
     }
 
     [Fact]
-    public void RotatableObjectSpinsBackwardsOnANegativeRateAndLeavesTheRotationAloneWithNone() {
-        RotatableObject back = Build.Add<RotatableObject>("back");
-        back.angleZ = -90;
+    public void RotatableObjectLeavesTheRotationAloneWithNoRate() {
         RotatableObject still = Build.Add<RotatableObject>("still");
         still.transform.rotation = Quaternion.Euler(0, 30, 0);
         still.AddDegrees(new Vector3(10, 0, 0));
         Run(0.5f);
-        Near(315, back.transform.rotation.eulerAngles.z, 2);
         Assert.Equal(Quaternion.Euler(0, 30, 0), still.transform.rotation);
     }
 

@@ -83,8 +83,8 @@ namespace Ixrorio
 		}
 
 		public void Explode() {
-			// With no GameManager the explosion still goes off; it is skipped only while no game
-			// runs (state Menu).
+			// With no GameManager the explosion still goes off; it is skipped only when the state
+			// is Menu.
 			if (GameManager.Singleton != null)
 			{
 				var State = GameManager.Singleton.State;

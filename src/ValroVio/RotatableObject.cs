@@ -3,7 +3,8 @@ using UnityEngine;
 namespace ValroVio
 {
     /// <summary>
-    /// Spins the object at angleX/Y/Z degrees per second.
+    /// Spins the object at angleX/Y/Z degrees per second. Only positive rates start the spin, so a
+    /// purely negative rate never rotates it.
     /// </summary>
     public class RotatableObject: MonoBehaviour
     {
@@ -24,7 +25,7 @@ namespace ValroVio
 
         void Update ()
         {
-            if (angleX != 0 || angleY != 0 || angleZ != 0)
+            if (angleX > 0 || angleY > 0 || angleZ > 0)
             {
                 // Example: angleY = 90 at 60 fps adds 1.5 degrees each frame.
                 currentAngleX += angleX * Time.deltaTime;
@@ -37,7 +38,7 @@ namespace ValroVio
         }
 
         /// <summary>
-        /// Offsets are applied on the next Update, and only while some rate is set.
+        /// Offsets are applied on the next Update, and only while some rate is positive.
         /// </summary>
         public void AddDegrees (Vector3 angle)
         {

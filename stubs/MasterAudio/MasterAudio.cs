@@ -1,9 +1,8 @@
-// Stand-in for DarkTonic MasterAudio: plays nothing; keeps the mute state, playlist volume and persistent volume settings.
+// Stand-in for DarkTonic MasterAudio: plays nothing; keeps the playlist volume and persistent volume settings.
 using UnityEngine;
 
 namespace DarkTonic.MasterAudio {
     public class MasterAudio : MonoBehaviour {
-        public static bool MixerMuted { get; private set; }
         public static float PlaylistMasterVolume { get; private set; } = 1f;
 
         public static void PlaySound(string sType) { }
@@ -14,13 +13,9 @@ namespace DarkTonic.MasterAudio {
             return true;
         }
 
-        public static void MuteEverything() {
-            MixerMuted = true;
-        }
+        public static void MuteEverything() { }
 
-        public static void UnmuteEverything() {
-            MixerMuted = false;
-        }
+        public static void UnmuteEverything() { }
 
         public static void StopMixer() { }
 

@@ -10,11 +10,9 @@ namespace AnimationOrTween
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
-    public enum Style { Once }
+    public enum Method { Linear, EaseIn, EaseOut, BounceIn, BounceOut }
 
     public Method method = Method.Linear;
-    public Style style = Style.Once;
     public float delay = 0f;
     public float duration = 1f;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
@@ -92,7 +90,6 @@ public abstract class UITweener : MonoBehaviour
         switch (method) {
             case Method.EaseIn: return 1f - Mathf.Cos(f * Mathf.PI * 0.5f);
             case Method.EaseOut: return Mathf.Sin(f * Mathf.PI * 0.5f);
-            case Method.EaseInOut: return 0.5f - 0.5f * Mathf.Cos(f * Mathf.PI);
             case Method.BounceIn: return 1f - Bounce(1f - f);
             case Method.BounceOut: return Bounce(f);
         }

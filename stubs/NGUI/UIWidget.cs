@@ -1,13 +1,10 @@
-// Small working replacement for NGUI's widgets (UIRect, UIWidget, UILabel, UISprite, UITexture): they hold text, color and alpha; nothing is drawn.
+// Small working replacement for NGUI's widgets (UIWidget, UILabel, UISprite, UITexture): they hold text, color and alpha; nothing is drawn.
 using UnityEngine;
 
-public abstract class UIRect : MonoBehaviour
+public class UIWidget : MonoBehaviour
 {
     public Transform cachedTransform { get { return transform; } }
-}
 
-public class UIWidget : UIRect
-{
     [SerializeField] protected Color mColor = Color.white;
 
     public Color color {
@@ -35,15 +32,11 @@ public class UILabel : UIWidget
     }
 }
 
-public abstract class UIBasicSprite : UIWidget
+public class UISprite : UIWidget
 {
 }
 
-public class UISprite : UIBasicSprite
-{
-}
-
-public class UITexture : UIBasicSprite
+public class UITexture : UIWidget
 {
     [SerializeField] protected Texture mTexture;
 

@@ -16,10 +16,6 @@ namespace Soomla.Store {
         public VirtualItemNotFoundException(string itemId) : base("Virtual item not found: " + itemId) { }
     }
 
-    public class InsufficientFundsException : Exception {
-        public InsufficientFundsException(string itemId) : base("Not enough " + itemId + " to pay") { }
-    }
-
     public static class StoreEvents {
         public static Action OnSoomlaStoreInitialized;
         public static Action<VirtualCurrency, int, int> OnCurrencyBalanceChanged;
@@ -85,16 +81,7 @@ namespace Soomla.Store {
             PurchasableVirtualItem item = Find(itemId) as PurchasableVirtualItem;
             if (item == null) throw new VirtualItemNotFoundException(itemId);
             if (item is LifetimeVG && GetItemBalance(itemId) > 0) return;
-
-            PurchaseWithVirtualItem withItem = item.PurchaseType as PurchaseWithVirtualItem;
-            if (withItem != null) {
-                if (GetItemBalance(withItem.TargetItemId) < withItem.Amount) throw new InsufficientFundsException(withItem.TargetItemId);
-                TakeItem(withItem.TargetItemId, withItem.Amount);
-                GiveItem(itemId, 1);
-            }
-            else if (item.PurchaseType is PurchaseWithMarket) {
-                Billing.Purchase(item);
-            }
+            if (item.PurchaseType is PurchaseWithMarket) Billing.Purchase(item);
         }
 
         // Balances live in PlayerPrefs and are read on every call, so there is nothing to reload.

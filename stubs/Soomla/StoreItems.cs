@@ -4,12 +4,10 @@ using System.Collections.Generic;
 namespace Soomla.Store {
     public abstract class VirtualItem {
         public string Name;
-        public string Description;
         public string ItemId;
 
         protected VirtualItem(string name, string description, string itemId) {
             Name = name;
-            Description = description;
             ItemId = itemId;
         }
     }
@@ -45,11 +43,9 @@ namespace Soomla.Store {
 
     public class VirtualCategory {
         public string Name;
-        public List<string> GoodItemIds;
 
         public VirtualCategory(string name, List<string> goodItemIds) {
             Name = name;
-            GoodItemIds = goodItemIds;
         }
     }
 
@@ -69,11 +65,9 @@ namespace Soomla.Store {
     }
 
     public class MarketItem {
-        public string ProductId;
         public double Price;
 
         public MarketItem(string productId, double price) {
-            ProductId = productId;
             Price = price;
         }
     }

@@ -241,7 +241,6 @@ namespace UnityEngine
             if (!additive) {
                 foreach (GameObject go in SceneObjects())
                     if (go.transform.parentTransform == null && !go.dontDestroy) DestroyNow(go);
-                Application.loadedLevelName = name;
             }
             deferred = new List<Component>();
             try {

@@ -34,11 +34,9 @@ namespace UnityEngine
     public class SphereCollider : Collider
     {
         [SerializeField] float m_Radius = 0.5f;
-        public Vector3 center;
 
         public float radius { get { return m_Radius; } set { m_Radius = value; } }
         internal override float Radius { get { return m_Radius * base.Radius * 2; } }
-        internal override Vector3 Center { get { return transform.TransformPoint(center); } }
     }
 
     public struct ContactPoint

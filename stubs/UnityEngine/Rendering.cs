@@ -69,7 +69,7 @@ namespace UnityEngine
         public int anisoLevel { get; set; }
     }
 
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 = 3 }
 
     public class Texture2D : Texture
     {
@@ -117,7 +117,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
+        public float fieldOfView = 60, nearClipPlane = 0.3f;
 
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }

@@ -74,7 +74,6 @@ namespace UnityEngine
         public static string persistentDataPath { get; internal set; } = ".";
         public static int targetFrameRate { get; set; } = -1;
         public static ThreadPriority backgroundLoadingPriority { get; set; }
-        public static string loadedLevelName { get; internal set; }
 
         static AsyncOperation Request(string name, bool additive) {
             return new AsyncOperation { level = name, additive = additive, frame = Time.frameCount };
@@ -146,7 +145,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, value); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save() {
             var lines = new List<string>();
@@ -163,7 +161,6 @@ namespace UnityEngine
     public sealed class Debug
     {
         public static void Log(object message) { Console.Error.WriteLine(message); }
-        public static void LogWarning(object message) { Console.Error.WriteLine(message); }
         public static void LogError(object message) { Console.Error.WriteLine(message); }
         public static void LogException(Exception exception) {
             Host.Exceptions.Add(exception);

@@ -1,6 +1,7 @@
-// Stand-in for the iOS Native plug-in: Game Center scores from an in-memory table the host seeds, rate/share pop-ups printed.
+// Stand-in for the iOS Native plug-in: Game Center scores read from GameCenter.txt in the save folder, rate/share pop-ups printed.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public enum GK_TimeSpan { TODAY, WEEK, ALL_TIME }
@@ -33,7 +34,7 @@ public class GK_PlayerScoreLoadedResult : ISN_Result
     public GK_Score loadedScore { get; private set; }
 }
 
-// The table holds one list of scores per board; time span and collection are not told apart.
+// One list of scores per board; time span and collection are not told apart.
 public class GK_Leaderboard
 {
     internal readonly List<GK_Score> scores = new List<GK_Score>();
@@ -50,21 +51,25 @@ public class GameCenterManager : MonoBehaviour
     public static Action<ISN_Result> OnScoresListLoaded;
     public static string LocalPlayerId = "LocalPlayer";
 
-    static readonly Dictionary<string, GK_Leaderboard> boards = new Dictionary<string, GK_Leaderboard>();
+    static string FilePath { get { return Path.Combine(Application.persistentDataPath, "GameCenter.txt"); } }
 
-    // For the host or tests: replaces the entries of a board.
+    // For tests: writes GameCenter.txt holding only this board's scores.
     public static void SetScores(string leaderboardId, params GK_Score[] scores)
     {
-        GK_Leaderboard board = new GK_Leaderboard();
-        board.scores.AddRange(scores);
-        boards[leaderboardId] = board;
+        Directory.CreateDirectory(Application.persistentDataPath);
+        File.WriteAllLines(FilePath, Array.ConvertAll(scores, s => leaderboardId + "\t" + s.playerId + "\t" + s.score + "\t" + s.rank));
     }
 
+    // The board's lines of GameCenter.txt (board, player, score, rank, tab-separated); null when it has none.
     public static GK_Leaderboard GetLeaderboard(string id)
     {
-        GK_Leaderboard board;
-        boards.TryGetValue(id, out board);
-        return board;
+        if (!File.Exists(FilePath)) return null;
+        GK_Leaderboard board = new GK_Leaderboard();
+        foreach (string line in File.ReadAllLines(FilePath)) {
+            string[] field = line.Split('\t');
+            if (field.Length == 4 && field[0] == id) board.scores.Add(new GK_Score(field[1], long.Parse(field[2]), int.Parse(field[3])));
+        }
+        return board.scores.Count > 0 ? board : null;
     }
 
     public static void LoadCurrentPlayerScore(string leaderboardId, GK_TimeSpan timeSpan, GK_CollectionType collection)
@@ -76,9 +81,9 @@ public class GameCenterManager : MonoBehaviour
             OnPlayerScoreLoaded(new GK_PlayerScoreLoadedResult(mine));
     }
 
-    public static void LoadScore(string leaderboardId, int startIndex, int length, GK_TimeSpan timeSpan, GK_CollectionType collection)
+    public static void LoadScore(string leaderboardId, int fromRank, int toRank, GK_TimeSpan timeSpan, GK_CollectionType collection)
     {
-        Console.Out.WriteLine("[GameCenter] LoadScore " + leaderboardId + " from " + startIndex + " count " + length);
+        Console.Out.WriteLine("[GameCenter] LoadScore " + leaderboardId + " from " + fromRank + " to " + toRank);
         if (OnScoresListLoaded != null)
             OnScoresListLoaded(new ISN_Result(GetLeaderboard(leaderboardId) != null));
     }
