@@ -98,7 +98,7 @@ public static class Game
         Run(2 / 60f);
     }
 
-    static string N(float f, string format) { return f.ToString(format, CultureInfo.InvariantCulture); }
+    static string Number(float f, string format) { return f.ToString(format, CultureInfo.InvariantCulture); }
 
     public static string Show() {
         var s = new StringBuilder();
@@ -111,14 +111,14 @@ public static class Game
         if (sm != null && sm.CurrentShip != null) s.Append(" | ship " + sm.CurrentShip.id);
         HyperspaceShip ship = HyperspaceShip.Singleton;
         if (ship != null)
-            s.Append("\nplayer health " + ship.Health + "/" + ship.MaxHealth + " | distance " + N(ship.Distance, "0.0") + " | offset " + N(ship.Offset, "0.00") + " | enemies " + GameEnt.TypeCount(GameEnt.EntType.Enemy | GameEnt.EntType.Boss));
+            s.Append("\nplayer health " + ship.Health + "/" + ship.MaxHealth + " | distance " + Number(ship.Distance, "0.0") + " | offset " + Number(ship.Offset, "0.00") + " | enemies " + GameEnt.TypeCount(GameEnt.EntType.Enemy | GameEnt.EntType.Boss));
         foreach (GameObject go in Host.Objects().Where(go => go.activeInHierarchy)) {
             UILabel label = go.GetComponent<UILabel>();
             UnityEngine.UI.Text text = go.GetComponent<UnityEngine.UI.Text>();
             if (label != null && label.text != "") s.Append("\n  " + go.name + ": " + label.text);
             if (text != null) s.Append("\n  " + go.name + ": " + text.text);
             UIProgressBar bar = go.GetComponent<UIProgressBar>();
-            if (bar != null) s.Append("\n  " + go.name + ": " + N(bar.value, "0.00"));
+            if (bar != null) s.Append("\n  " + go.name + ": " + Number(bar.value, "0.00"));
         }
         return s.ToString();
     }

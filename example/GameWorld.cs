@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Ixrorio;
 using UnityEngine;
 using ValroVio;
-using B = Build;
 using Zone = Ixrorio.HyperspaceGenerator.Zone;
 
 public static class GameWorld
@@ -17,13 +16,13 @@ public static class GameWorld
     static Transform[] loot;
     static Transform drone, heavy, asteroid, barrel, rock, wave, wall, snake, octopus, boss, gates, hoop;
 
-    public static void Build() {
+    public static void BuildScene() {
         Roster.ShipManagerPrefab();
-        templates = B.Obj("templates").transform;
+        templates = Build.Obj("templates").transform;
         templates.gameObject.SetActive(false);
         hurt = Roster.Mat("hurt");
 
-        GameObject settings = B.Obj("settings");
+        GameObject settings = Build.Obj("settings");
         settings.AddComponent<TargetFrameRate>();
         LoadRenderSettings rs = settings.AddComponent<LoadRenderSettings>();
         rs.fog = true;
@@ -33,7 +32,7 @@ public static class GameWorld
         rs.fogEndDistance = 250;
         rs.ambientLight = Color.white;
         rs.skybox = Roster.Mat("stars");
-        B.Add<ObjectPreloader>("ObjectPreloader");
+        Build.Add<ObjectPreloader>("ObjectPreloader");
 
         Effects();
         HyperspaceShip ship = Ship();
@@ -46,12 +45,12 @@ public static class GameWorld
         foreach (GameEnt e in templates.GetComponentsInChildren<GameEnt>(true)) e.preallocated = true;
     }
 
-    static GameObject T(string name) { return B.Obj(name, templates); }
+    static GameObject Template(string name) { return Build.Obj(name, templates); }
 
     static AudioClip Clip(string name) { return new AudioClip { name = name }; }
 
-    static GameObject Fx(string name, float lifetime) {
-        GameObject go = Roster.Effect(T(name));
+    static GameObject EffectTemplate(string name, float lifetime) {
+        GameObject go = Roster.Effect(Template(name));
         if (lifetime > 0) go.AddComponent<DisableAfterTime>().lifetime = lifetime;
         return go;
     }
@@ -75,31 +74,31 @@ public static class GameWorld
     }
 
     static void Effects() {
-        spark = Fx("spark", 0.5f);
-        boom = Fx("boom", 1.5f);
+        spark = EffectTemplate("spark", 0.5f);
+        boom = EffectTemplate("boom", 1.5f);
         for (int i = 0; i < 3; i++) {
-            SimplePhysics debris = B.Obj("debris" + i, boom.transform, Quaternion.Euler(0, 0, 120 * i) * Vector3.up).AddComponent<SimplePhysics>();
+            SimplePhysics debris = Build.Obj("debris" + i, boom.transform, Quaternion.Euler(0, 0, 120 * i) * Vector3.up).AddComponent<SimplePhysics>();
             debris.lift = 2;
             debris.mass = 1;
             debris.lifetime = 1.5f;
             debris.velocityRandRange = Vector3.one;
         }
-        boomSide = Fx("boomSide", 1.5f);
-        muzzle = Fx("muzzle", 0.2f);
-        tell = Fx("tell", 0);
-        sparkle = Fx("sparkle", 0.5f);
-        hudText = T("hudText");
+        boomSide = EffectTemplate("boomSide", 1.5f);
+        muzzle = EffectTemplate("muzzle", 0.2f);
+        tell = EffectTemplate("tell", 0);
+        sparkle = EffectTemplate("sparkle", 0.5f);
+        hudText = Template("hudText");
         hudText.AddComponent<HUDText>();
         hudText.AddComponent<UIFollowTarget>();
-        icon = Tween(T("icon").AddComponent<MeshRenderer>(), false).gameObject;
-        zoneStart = T("zoneStart");
+        icon = Tween(Template("icon").AddComponent<MeshRenderer>(), false).gameObject;
+        zoneStart = Template("zoneStart");
         zoneStart.AddComponent<ZoneStart>();
-        endRing = T("endRing");
+        endRing = Template("endRing");
         endRing.AddComponent<MeshRenderer>().sharedMaterial = Roster.Mat("ring");
     }
 
     static Weapon Gun(GameObject owner, string name, GameObject shot, float delay) {
-        Weapon w = Roster.MakeWeapon(B.Obj(name, owner.transform), shot);
+        Weapon w = Roster.MakeWeapon(Build.Obj(name, owner.transform), shot);
         w.fireDelay = delay;
         w.owner = owner.GetComponent<Collider>();
         w.spawnEffect = muzzle;
@@ -109,7 +108,7 @@ public static class GameWorld
 
     // A shot fired at the player: it flies back down the tunnel and dies once left behind the ship.
     static GameObject Shot(string name, Projectile.Movement kind, float speed, int damage) {
-        Projectile p = Roster.MakeShot(T(name), kind, speed);
+        Projectile p = Roster.MakeShot(Template(name), kind, speed);
         p.damage = damage;
         p.GetComponent<HyperspaceMovement>().target = shipMovement;
         return p.gameObject;
@@ -153,19 +152,19 @@ public static class GameWorld
         e.scoreHudTextPrefab = hudText;
         e.shootTellPrefab = tell;
         e.collectionPrefab = killCoin;
-        e.stunnedEffect = B.Obj("stunned", go.transform).transform;
-        e.shieldEffect = B.Obj("shield", go.transform).transform;
-        e.crosshair = B.Obj("crosshair", go.transform).transform;
+        e.stunnedEffect = Build.Obj("stunned", go.transform).transform;
+        e.shieldEffect = Build.Obj("shield", go.transform).transform;
+        e.crosshair = Build.Obj("crosshair", go.transform).transform;
         e.crosshair.gameObject.SetActive(false);
         e.lootDrops = new[] { loot[0], loot[1], loot[2], loot[3], null };
         e.dropRates = new[] { 4f, 4f, 1f, 1f, 2f };
-        B.Obj("eye", go.transform, Vector3.up).AddComponent<LookAtPlayer>();
+        Build.Obj("eye", go.transform, Vector3.up).AddComponent<LookAtPlayer>();
         return e;
     }
 
     static T2 Pickup<T2>(string name) where T2 : Collection {
-        GameObject go = T(name);
-        GameObject model = B.Obj("model", go.transform);
+        GameObject go = Template(name);
+        GameObject model = Build.Obj("model", go.transform);
         model.AddComponent<MeshRenderer>().sharedMaterial = Roster.Mat(name);
         model.AddComponent<RotatableObject>().angleY = 180;
         Body(go, 1.2f, true, 8, 0, 0);
@@ -180,7 +179,7 @@ public static class GameWorld
     }
 
     static Transform Loot(Collection pickup, int amount) {
-        GameObject go = T("loot_" + pickup.name);
+        GameObject go = Template("loot_" + pickup.name);
         HyperspaceMovement m = go.AddComponent<HyperspaceMovement>();
         m.moveRange = 0;
         m.speed = 0;
@@ -191,7 +190,7 @@ public static class GameWorld
     }
 
     static HyperspaceShip Ship() {
-        GameObject go = B.Obj("ship");
+        GameObject go = Build.Obj("ship");
         go.AddComponent<SphereCollider>().radius = 1.5f;
         Rigidbody rb = go.AddComponent<Rigidbody>();
         rb.isKinematic = true;
@@ -207,18 +206,18 @@ public static class GameWorld
         s.health = 12;
         s.nextDamageDelay = 1; // a moment of mercy after each hit
         s.anim = go.AddComponent<Animator>();
-        s.shipAnchor = B.Obj("shipAnchor", go.transform).transform;
-        s.weapon = Gun(go, "gun", Roster.MakeShot(T("shot"), Projectile.Movement.Straight, 80).gameObject, 0.25f);
-        GameObject big = Roster.MakeShot(T("superShot"), Projectile.Movement.Straight, 60).gameObject;
+        s.shipAnchor = Build.Obj("shipAnchor", go.transform).transform;
+        s.weapon = Gun(go, "gun", Roster.MakeShot(Template("shot"), Projectile.Movement.Straight, 80).gameObject, 0.25f);
+        GameObject big = Roster.MakeShot(Template("superShot"), Projectile.Movement.Straight, 60).gameObject;
         s.superWeapon = Gun(go, "superWeapon", big, 0);
         s.superWeapon.shotsPerFire = 12;
         s.superWeapon.shotsAngle = 330;
         s.superWeapon.shotEnergyRequired = 0;
         s.superWeapon.damage = 3;
         s.superWeapon.lifetime = 1.5f;
-        s.shieldEffect = B.Obj("shieldEffect", go.transform);
+        s.shieldEffect = Build.Obj("shieldEffect", go.transform);
 
-        GameObject mg = B.Obj("magnet", go.transform);
+        GameObject mg = Build.Obj("magnet", go.transform);
         SphereCollider mc = mg.AddComponent<SphereCollider>();
         mc.radius = 8;
         mc.isTrigger = true;
@@ -227,17 +226,17 @@ public static class GameWorld
         mrb.useGravity = false;
         s.magnet = mg.AddComponent<Magnet>();
 
-        GameObject sk = B.Obj("sidekick");
+        GameObject sk = Build.Obj("sidekick");
         sk.AddComponent<MeshRenderer>().sharedMaterial = Roster.Mat("sidekick");
         Sidekick side = sk.AddComponent<Sidekick>();
-        side.followAnchor = B.Obj("sidekickAnchor", go.transform, new Vector3(3, 1, -1)).transform;
+        side.followAnchor = Build.Obj("sidekickAnchor", go.transform, new Vector3(3, 1, -1)).transform;
         side.followMovement = m;
         side.attackTrail = sk.AddComponent<LineRenderer>();
-        side.attackEffectPrefab = Fx("zap", 0.3f).transform;
+        side.attackEffectPrefab = EffectTemplate("zap", 0.3f).transform;
         side.impactEffectPrefab = spark.transform;
         s.sidekick = side;
 
-        GameObject line = B.Obj("targetLine");
+        GameObject line = Build.Obj("targetLine");
         line.AddComponent<LineRenderer>();
         SplineLineRenderer sl = line.AddComponent<SplineLineRenderer>();
         sl.stepDistance = 2;
@@ -251,14 +250,14 @@ public static class GameWorld
     }
 
     static Camera FollowCamera(HyperspaceShip ship) {
-        GameObject go = B.Obj("mainCamera", null, new Vector3(-12, 0, -4));
+        GameObject go = Build.Obj("mainCamera", null, new Vector3(-12, 0, -4));
         go.tag = "MainCamera";
         go.transform.rotation = Quaternion.LookRotation(Vector3.right, Vector3.forward);
         Camera c = go.AddComponent<Camera>();
         go.AddComponent<ScreenAspectRatioFOV>();
         go.AddComponent<TiltTransform>().applyDirectly = false; // the follow camera applies the tilt
         GameFollowCamera f = go.AddComponent<GameFollowCamera>();
-        f.target = B.Obj("cameraAnchor", ship.transform, new Vector3(0, 4, -12)).transform;
+        f.target = Build.Obj("cameraAnchor", ship.transform, new Vector3(0, 4, -12)).transform;
         f.speed = 8;
         f.startSpeed = 1;
         f.pulloutDistance = 6;
@@ -266,50 +265,50 @@ public static class GameWorld
     }
 
     static void Hud(Camera main) {
-        GameObject root = B.Obj("_GameInterface", null, new Vector3(10000, 0, 0));
+        GameObject root = Build.Obj("_GameInterface", null, new Vector3(10000, 0, 0));
         Transform t = root.transform;
         GameInterface gi = root.AddComponent<GameInterface>();
-        gi.uiCamera = B.Add<Camera>("uiCamera", t);
-        gi.hyperspaceComboBar = B.Add<EnergyBarToolkitNGUIAnchor>("hyperspaceComboBar", t);
-        gi.hyperspaceComboBar.energyBar = B.Add<EnergyBar>("comboEnergy", gi.hyperspaceComboBar.transform);
+        gi.uiCamera = Build.Add<Camera>("uiCamera", t);
+        gi.hyperspaceComboBar = Build.Add<EnergyBarToolkitNGUIAnchor>("hyperspaceComboBar", t);
+        gi.hyperspaceComboBar.energyBar = Build.Add<EnergyBar>("comboEnergy", gi.hyperspaceComboBar.transform);
         gi.upgradeSound = Clip("upgrade");
         gi.energyCollectSound = Clip("energy");
-        gi.multiKill = Tween(B.Obj("multiKill", t).transform, true).gameObject;
-        gi.multiKillLabel = Tween(B.Label("multiKillLabel", gi.multiKill.transform), false);
-        gi.achievement = Tween(B.Obj("achievement", t).transform, true).gameObject;
-        gi.achievementTitle = B.Label("achievementTitle", gi.achievement.transform);
-        gi.achievementPoints = Tween(B.Label("achievementPoints", gi.achievement.transform), false);
-        gi.energyContainer = Tween(B.Obj("energyContainer", t).transform, true).gameObject;
-        gi.energyProgress = B.Add<UIProgressBar>("energyProgress", gi.energyContainer.transform);
-        gi.energyIcon = Tween(B.Add<UISprite>("energyIcon", gi.energyContainer.transform), false).gameObject;
-        gi.readyLabel = Tween(B.Label("readyLabel", t, "Ready"), false);
-        gi.goLabel = Tween(B.Label("goLabel", t, "Go"), false);
-        gi.scoreLabel = Tween(B.Label("scoreLabel", t, "0"), false);
-        B.Label("scoreShadow", gi.scoreLabel.transform, "0").gameObject.AddComponent<MatchParentLabel>();
-        gi.scoreBuffer = Tween(B.Label("scoreBuffer", t), false);
-        gi.comboCounter = Tween(B.Label("comboCounter", t), true);
-        gi.comboTitle = Tween(B.Label("comboTitle", t, "Combo"), true);
-        gi.superWeaponTitle = Tween(B.Label("superWeaponTitle", t, "Super weapon"), true);
-        gi.upgradeLabel = Tween(B.Label("upgradeLabel", t), false);
-        GameObject ready = B.Obj("hyperspaceShotReadyEffect", t);
+        gi.multiKill = Tween(Build.Obj("multiKill", t).transform, true).gameObject;
+        gi.multiKillLabel = Tween(Build.Label("multiKillLabel", gi.multiKill.transform), false);
+        gi.achievement = Tween(Build.Obj("achievement", t).transform, true).gameObject;
+        gi.achievementTitle = Build.Label("achievementTitle", gi.achievement.transform);
+        gi.achievementPoints = Tween(Build.Label("achievementPoints", gi.achievement.transform), false);
+        gi.energyContainer = Tween(Build.Obj("energyContainer", t).transform, true).gameObject;
+        gi.energyProgress = Build.Add<UIProgressBar>("energyProgress", gi.energyContainer.transform);
+        gi.energyIcon = Tween(Build.Add<UISprite>("energyIcon", gi.energyContainer.transform), false).gameObject;
+        gi.readyLabel = Tween(Build.Label("readyLabel", t, "Ready"), false);
+        gi.goLabel = Tween(Build.Label("goLabel", t, "Go"), false);
+        gi.scoreLabel = Tween(Build.Label("scoreLabel", t, "0"), false);
+        Build.Label("scoreShadow", gi.scoreLabel.transform, "0").gameObject.AddComponent<MatchParentLabel>();
+        gi.scoreBuffer = Tween(Build.Label("scoreBuffer", t), false);
+        gi.comboCounter = Tween(Build.Label("comboCounter", t), true);
+        gi.comboTitle = Tween(Build.Label("comboTitle", t, "Combo"), true);
+        gi.superWeaponTitle = Tween(Build.Label("superWeaponTitle", t, "Super weapon"), true);
+        gi.upgradeLabel = Tween(Build.Label("upgradeLabel", t), false);
+        GameObject ready = Build.Obj("hyperspaceShotReadyEffect", t);
         ready.AddComponent<Animator>();
         JiggleItem jiggle = ready.AddComponent<JiggleItem>();
         jiggle.autoStart = jiggle.loop = true;
-        jiggle.tweenSync = Tween(B.Add<UISprite>("glow", ready.transform), false).GetComponent<UITweener>();
+        jiggle.tweenSync = Tween(Build.Add<UISprite>("glow", ready.transform), false).GetComponent<UITweener>();
         gi.hyperspaceShotReadyEffect = ready.transform;
-        B.Obj("horizon", t).AddComponent<RotateToMatch>().target = main.transform;
-        B.Fill(gi);
+        Build.Obj("horizon", t).AddComponent<RotateToMatch>().target = main.transform;
+        Build.Fill(gi);
     }
 
     static void PreGame() {
-        GameMenu menu = B.Add<GameMenu>("GameMenu");
+        GameMenu menu = Build.Add<GameMenu>("GameMenu");
         menu.transform.position = new Vector3(20000, 0, 0);
-        B.Fill(menu);
+        Build.Fill(menu);
         menu.fadeBg.alpha = 0;
     }
 
     static void Ents() {
-        killCoin = T("killCoin");
+        killCoin = Template("killCoin");
         killCoin.AddComponent<SphereCollider>().isTrigger = true;
         CoinPickup kc = killCoin.AddComponent<CoinPickup>();
         kc.emotePrefab = hudText;
@@ -319,8 +318,8 @@ public static class GameWorld
         CoinPickup c = Pickup<CoinPickup>("coin");
         coin = c.gameObject;
         WeaponPickup wp = Pickup<WeaponPickup>("weaponPickup");
-        GameObject heavyShot = Roster.MakeShot(T("heavyShot"), Projectile.Movement.Straight, 70).gameObject;
-        Weapon pg = Roster.MakeWeapon(T("pickupGun"), heavyShot);
+        GameObject heavyShot = Roster.MakeShot(Template("heavyShot"), Projectile.Movement.Straight, 70).gameObject;
+        Weapon pg = Roster.MakeWeapon(Template("pickupGun"), heavyShot);
         pg.fireDelay = 0.2f;
         pg.shotsPerFire = 2;
         pg.shotsAngle = 10;
@@ -334,24 +333,24 @@ public static class GameWorld
         enemyShot = Shot("enemyShot", Projectile.Movement.Straight, -40, 1);
         homingShot = Shot("homingShot", Projectile.Movement.Homing, -30, 1);
 
-        WarpShip d = Enemy<WarpShip>(T("drone"), WarpShip.Subtype.Drone, 2, 10, -8, 8, 1.5f);
+        WarpShip d = Enemy<WarpShip>(Template("drone"), WarpShip.Subtype.Drone, 2, 10, -8, 8, 1.5f);
         d.weapon = Gun(d.gameObject, "gun", enemyShot, 1.5f);
         drone = d.transform;
 
-        WarpShip h = Enemy<WarpShip>(T("heavyDrone"), WarpShip.Subtype.HeavyDrone, 4, 25, -6, 8, 1.8f);
+        WarpShip h = Enemy<WarpShip>(Template("heavyDrone"), WarpShip.Subtype.HeavyDrone, 4, 25, -6, 8, 1.8f);
         h.weapon = Gun(h.gameObject, "gun", enemyShot, 1f);
         h.enableShield = true;
         h.shieldAttackDuration = 1.5f;
         h.tweenDeath = true;
         heavy = h.transform;
 
-        WarpShip a = Enemy<WarpShip>(T("asteroid"), WarpShip.Subtype.Asteroid, 3, 5, -15, 8, 2f);
+        WarpShip a = Enemy<WarpShip>(Template("asteroid"), WarpShip.Subtype.Asteroid, 3, 5, -15, 8, 2f);
         a.GetComponent<HyperspaceMovement>().followTarget = false;
         a.GetComponent<HyperspaceMovement>().torque = 15;
         a.avoidShips = false;
-        GameObject bits = T("asteroidBits");
+        GameObject bits = Template("asteroidBits");
         for (int i = 0; i < 2; i++) {
-            WarpShip bit = Enemy<WarpShip>(B.Obj("bit" + i, bits.transform), WarpShip.Subtype.Asteroid, 1, 2, -15, 8, 1f);
+            WarpShip bit = Enemy<WarpShip>(Build.Obj("bit" + i, bits.transform), WarpShip.Subtype.Asteroid, 1, 2, -15, 8, 1f);
             HyperspaceMovement am = bit.GetComponent<HyperspaceMovement>();
             am.followTarget = false;
             am.torque = i == 0 ? -60 : 60;
@@ -360,7 +359,7 @@ public static class GameWorld
         a.childrenOnDeath = bits.transform;
         asteroid = a.transform;
 
-        GameObject blast = T("blast");
+        GameObject blast = Template("blast");
         Explosion ex = blast.AddComponent<Explosion>();
         ex.radius = 6;
         ex.damageHeightTolerance = 50;
@@ -369,13 +368,13 @@ public static class GameWorld
         ex.powerMax = 3;
         ex.lift = 1;
         Roster.Effect(blast);
-        WarpShip br = Enemy<WarpShip>(T("barrel"), WarpShip.Subtype.Barrel, 1, 5, 0, 8, 1.5f);
+        WarpShip br = Enemy<WarpShip>(Template("barrel"), WarpShip.Subtype.Barrel, 1, 5, 0, 8, 1.5f);
         br.GetComponent<HyperspaceMovement>().followTarget = false;
         br.destroyedPrefab = br.sideDestroyedPrefab = blast.transform; // shots from behind kill "from the side" (world left)
         br.avoidShips = false;
         barrel = br.transform;
 
-        GameObject r = T("rock");
+        GameObject r = Template("rock");
         r.AddComponent<SphereCollider>().radius = 2.5f;
         r.AddComponent<MeshRenderer>().sharedMaterial = Roster.Mat("rock");
         Obstacle ob = r.AddComponent<Obstacle>();
@@ -383,18 +382,18 @@ public static class GameWorld
         ob.health = 3;
         rock = r.transform;
 
-        WarpShip fodder = Enemy<WarpShip>(T("fodder"), WarpShip.Subtype.Fodder, 1, 5, 0, 0, 1.5f);
+        WarpShip fodder = Enemy<WarpShip>(Template("fodder"), WarpShip.Subtype.Fodder, 1, 5, 0, 0, 1.5f);
         fodder.weapon = Gun(fodder.gameObject, "gun", enemyShot, 2f);
         wave = MakeFormation("wave", fodder, "f f f f\n f f f", 32, -6, false);
         wall = MakeFormation("wall", fodder, "fffff", 25, -4, true); // spaced so that their shots miss each other
 
-        Snake sn = Enemy<Snake>(T("snake"), WarpShip.Subtype.Snake, 6, 40, -6, 8, 1.5f);
+        Snake sn = Enemy<Snake>(Template("snake"), WarpShip.Subtype.Snake, 6, 40, -6, 8, 1.5f);
         sn.amplitude = 10;
         sn.curvature = 0.8f;
         sn.segmentLength = 2.5f;
         sn.segments = new EntMovement[6];
         for (int i = 0; i < sn.segments.Length; i++) {
-            GameObject seg = B.Obj("segment" + i, sn.transform);
+            GameObject seg = Build.Obj("segment" + i, sn.transform);
             sn.segments[i] = Body(seg, 1.2f, false, 8, 0, 0);
             Obstacle so = seg.AddComponent<Obstacle>();
             Ent(so);
@@ -404,7 +403,7 @@ public static class GameWorld
         sn.gameObject.AddComponent<LineRenderer>().SetVertexCount(sn.segments.Length);
         snake = sn.transform;
 
-        Octopus oc = Enemy<Octopus>(T("octopus"), WarpShip.Subtype.Octopus, 10, 100, -5, 0, 2f);
+        Octopus oc = Enemy<Octopus>(Template("octopus"), WarpShip.Subtype.Octopus, 10, 100, -5, 0, 2f);
         HyperspaceMovement om = oc.GetComponent<HyperspaceMovement>();
         om.followRange = 25;
         om.followDuration = 6;
@@ -413,7 +412,7 @@ public static class GameWorld
         oc.shootRange = 30;
         oc.limbs = new OctopusArm[4];
         for (int i = 0; i < oc.limbs.Length; i++) {
-            GameObject arm = B.Obj("arm" + i, oc.transform);
+            GameObject arm = Build.Obj("arm" + i, oc.transform);
             Body(arm, 1.5f, false, 8, 0, 0);
             arm.AddComponent<LineRenderer>().SetVertexCount(10);
             OctopusArm oa = arm.AddComponent<OctopusArm>();
@@ -426,7 +425,7 @@ public static class GameWorld
         }
         octopus = oc.transform;
 
-        HyperspaceBoss bo = Enemy<HyperspaceBoss>(T("boss"), WarpShip.Subtype.SpacePig, 15, 200, 0, 4, 3.5f);
+        HyperspaceBoss bo = Enemy<HyperspaceBoss>(Template("boss"), WarpShip.Subtype.SpacePig, 15, 200, 0, 4, 3.5f);
         HyperspaceMovement bm = bo.GetComponent<HyperspaceMovement>();
         bm.followRange = 25;
         bm.followDuration = 8;
@@ -438,12 +437,12 @@ public static class GameWorld
         bo.weaponRight = Gun(bo.gameObject, "rightGun", homingShot, 0.5f);
         boss = bo.transform;
 
-        GateFoundation gf = Enemy<GateFoundation>(T("gates"), WarpShip.Subtype.Wall, 1, 0, 0, 0, 0.5f);
+        GateFoundation gf = Enemy<GateFoundation>(Template("gates"), WarpShip.Subtype.Wall, 1, 0, 0, 0, 0.5f);
         gf.GetComponent<HyperspaceMovement>().followTarget = false;
         gf.avoidShips = false;
         gf.gates = new Gate[2];
         for (int i = 0; i < 2; i++) {
-            GameObject g = B.Obj("gate" + i, gf.transform);
+            GameObject g = Build.Obj("gate" + i, gf.transform);
             HyperspaceMovement gm = Body(g, 3.5f, false, 14, 0, 0);
             gm.startOffset = i == 0 ? -30 : 30;
             Gate gate = g.AddComponent<Gate>();
@@ -460,7 +459,7 @@ public static class GameWorld
         gf.gates[1].otherGate = gf.gates[0];
         gates = gf.transform;
 
-        GameObject ho = T("hoop");
+        GameObject ho = Template("hoop");
         Body(ho, 2.5f, true, 8, 0, 0);
         Hoop hp = ho.AddComponent<Hoop>();
         hp.damageOnImpact = false;
@@ -471,7 +470,7 @@ public static class GameWorld
     }
 
     static Transform MakeFormation(string name, WarpShip member, string layout, float spacing, float speed, bool stops) {
-        GameObject go = T(name);
+        GameObject go = Template(name);
         HyperspaceMovement m = go.AddComponent<HyperspaceMovement>();
         m.startDepth = 8;
         m.speed = speed;
@@ -489,27 +488,27 @@ public static class GameWorld
         return go.transform;
     }
 
-    static Zone.ZoneEnt E(Transform prefab, float p, float difficulty = 0, bool random = true) {
+    static Zone.ZoneEnt ZoneEntry(Transform prefab, float p, float difficulty = 0, bool random = true) {
         return new Zone.ZoneEnt { prefab = prefab, p = p, difficulty = difficulty, randomizeOffset = random };
     }
 
-    static Zone Z(float spacing, float total, params Zone.ZoneEnt[] ents) {
+    static Zone MakeZone(float spacing, float total, params Zone.ZoneEnt[] ents) {
         return new Zone { spacing = spacing, totalDistance = total, ents = ents };
     }
 
     static Transform MakeTunnel(string name, float minDifficulty, float liklihood, Transform endGate, params Zone[] zones) {
-        GameObject root = B.Obj(name);
+        GameObject root = Build.Obj(name);
         Tunnel tn = root.AddComponent<Tunnel>();
         tn.minDifficulty = minDifficulty;
         tn.liklihood = liklihood;
-        GameObject g = B.Obj("generator", root.transform);
+        GameObject g = Build.Obj("generator", root.transform);
         HyperspaceGenerator gen = g.AddComponent<HyperspaceGenerator>();
         g.AddComponent<SplinePathMeshBuilder>();
         gen.zones = zones;
         gen.zoneStartPrefab = zoneStart.GetComponent<ZoneStart>();
         gen.endPrefab = endRing.transform;
         gen.endGate = endGate;
-        GameObject mesh = B.Obj("mesh", g.transform);
+        GameObject mesh = Build.Obj("mesh", g.transform);
         mesh.AddComponent<MeshRenderer>().sharedMaterial = Roster.Mat("tunnel");
         mesh.AddComponent<ScrollingUVs>().uvAnimationRate = new Vector2(0, 2);
         gen.primaryMesh = mesh.transform;
@@ -517,23 +516,27 @@ public static class GameWorld
     }
 
     static Zone Mix() {
-        return Z(16, 100, E(drone, 2, 0, false), E(drone, 2), E(heavy, 1, 4, false), E(heavy, 1, 4), E(asteroid, 1), E(barrel, 1), E(rock, 1), E(gates, 0.5f, 3));
+        return MakeZone(16, 100, ZoneEntry(drone, 2, 0, false), ZoneEntry(drone, 2), ZoneEntry(heavy, 1, 4, false), ZoneEntry(heavy, 1, 4),
+            ZoneEntry(asteroid, 1), ZoneEntry(barrel, 1), ZoneEntry(rock, 1), ZoneEntry(gates, 0.5f, 3));
     }
 
     static void Tunnels() {
-        Transform start = MakeTunnel("startTunnel", 0, 0, null, Z(0, 60), Z(25, 140, E(drone, 3, 0, false), E(heavy, 1, 3, false), E(barrel, 1), E(asteroid, 1)));
+        Transform start = MakeTunnel("startTunnel", 0, 0, null, MakeZone(0, 60),
+            MakeZone(25, 140, ZoneEntry(drone, 3, 0, false), ZoneEntry(heavy, 1, 3, false), ZoneEntry(barrel, 1), ZoneEntry(asteroid, 1)));
         HyperspaceGenerator sg = start.GetComponentInChildren<HyperspaceGenerator>();
         sg.isPregeneratedSpline = true;
         for (int i = 0; i <= 20; i++)
-            B.Obj("CP" + i, sg.transform, new Vector3(10 * i, 0, 0)).AddComponent<CurvySplineSegment>();
+            Build.Obj("CP" + i, sg.transform, new Vector3(10 * i, 0, 0)).AddComponent<CurvySplineSegment>();
         var tunnels = new List<Transform> {
-            MakeTunnel("dronesA", 0, 3, null, Mix(), Z(50, 110, E(wave, 2, 2), E(snake, 1, 4))),
-            MakeTunnel("dronesB", 0, 3, null, Mix(), Z(50, 110, E(wave, 2, 2), E(snake, 1, 4))),
-            MakeTunnel("hoops", 1, 2, gates, Z(12, 80, E(hoop, 1, 0, false)), Z(20, 120, E(drone, 2), E(heavy, 1))),
-            MakeTunnel("bosses", 5, 2, null, Z(40, 50, E(wall, 1, 0, false)), Z(50, 160, E(octopus, 1, 5), E(boss, 1, 7))),
+            MakeTunnel("dronesA", 0, 3, null, Mix(), MakeZone(50, 110, ZoneEntry(wave, 2, 2), ZoneEntry(snake, 1, 4))),
+            MakeTunnel("dronesB", 0, 3, null, Mix(), MakeZone(50, 110, ZoneEntry(wave, 2, 2), ZoneEntry(snake, 1, 4))),
+            MakeTunnel("hoops", 1, 2, gates, MakeZone(12, 80, ZoneEntry(hoop, 1, 0, false)),
+                MakeZone(20, 120, ZoneEntry(drone, 2), ZoneEntry(heavy, 1))),
+            MakeTunnel("bosses", 5, 2, null, MakeZone(40, 50, ZoneEntry(wall, 1, 0, false)),
+                MakeZone(50, 160, ZoneEntry(octopus, 1, 5), ZoneEntry(boss, 1, 7))),
         };
         tunnels[3].GetComponent<Tunnel>().GetComponentInChildren<HyperspaceGenerator>().zones[1].type = Zone.Type.BossFight;
-        HyperspaceManager hm = B.Add<HyperspaceManager>("HyperspaceManager");
+        HyperspaceManager hm = Build.Add<HyperspaceManager>("HyperspaceManager");
         hm.tunnelThemes = new[] { Roster.Mat("nebula"), Roster.Mat("inferno"), Roster.Mat("ice") };
         hm.startTunnel = start;
         hm.tunnelPrefabs = tunnels;

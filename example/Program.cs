@@ -19,19 +19,19 @@ static class Program
         }
     }
 
-    static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+    static float ParseFloat(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
     static void Do(string[] a) {
         switch (a[0] + " " + (a.Length - 1)) {
-            case "wait 1": Game.Run(F(a[1])); break;
+            case "wait 1": Game.Run(ParseFloat(a[1])); break;
             case "click 1": Game.Click(a[1]); break;
             case "hold 1": Game.Hold(a[1]); break;
             case "release 0": Game.Release(); break;
-            case "touch 2": Game.Touch(F(a[1]), F(a[2])); break;
+            case "touch 2": Game.Touch(ParseFloat(a[1]), ParseFloat(a[2])); break;
             case "untouch 0": Game.Untouch(); break;
             case "key 1": Game.Key(a[1]); break;
             case "unkey 1": Game.Unkey(a[1]); break;
-            case "tilt 3": Game.Tilt(F(a[1]), F(a[2]), F(a[3])); break;
+            case "tilt 3": Game.Tilt(ParseFloat(a[1]), ParseFloat(a[2]), ParseFloat(a[3])); break;
             case "load 1": Game.Load(a[1]); break;
             case "show 0": Console.WriteLine(Game.Show()); break;
             default: throw new ArgumentException("unknown command: " + string.Join(" ", a) + " (wait S, click NAME, hold NAME, release, touch X Y, untouch, key NAME, unkey NAME, tilt X Y Z, load SCENE, show)");

@@ -10,7 +10,7 @@ public static class Scenes
     public static readonly string[] Overlays = { "PauseMenu", "GameoverMenu", "SettingsMenuMobile", "SettingsMenu", "LanguageMenu", "SupportMenu", "CreditsMenu", "GreenlightMenu" };
 
     public static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action> {
-        { "IntroMenu", Menus.Intro }, { "MainMenu", Menus.MainScreen }, { "GameMenu", GameWorld.Build },
+        { "IntroMenu", Menus.Intro }, { "MainMenu", Menus.MainScreen }, { "GameMenu", GameWorld.BuildScene },
         { "PauseMenu", Menus.Pause }, { "GameoverMenu", Menus.Gameover }, { "ChooseShipMenu", Menus.ChooseShip },
         { "WinPrizeMenu", Menus.WinPrize }, { "FreeGiftMenu", Menus.FreeGift }, { "SettingsMenuMobile", Menus.SettingsMobile },
         { "SettingsMenu", Menus.Settings }, { "LanguageMenu", Menus.Language }, { "SupportMenu", Menus.Support },

@@ -13,16 +13,16 @@ public class GameManagerTests : GameTest
         EventManager.ComboBonus onBonus = () => bonuses++;
         EventManager.OnComboBonus += onBonus;
         try {
-            Run(0.1f);
+            Game.Run(0.1f);
             for (int i = 0; i < 11; i++) gm.Combo++;
             Assert.Equal(11, gm.Combo);
             Assert.Equal(2, bonuses);
 
-            Run(1.5f);
+            Game.Run(1.5f);
             gm.Combo++;
-            Run(1.5f);
+            Game.Run(1.5f);
             Assert.Equal(12, gm.Combo);
-            Run(0.6f);
+            Game.Run(0.6f);
             Assert.Equal(0, gm.Combo);
             Assert.Equal(2, bonuses);
         } finally {
@@ -33,7 +33,7 @@ public class GameManagerTests : GameTest
     [Fact]
     public void FreeGiftsComeTwoFiveAndThirtyMinutesThenSixHoursAfterTheLastOne() {
         GameManager gm = new GameObject("GameManager").AddComponent<GameManager>();
-        Run(0.1f);
+        Game.Run(0.1f);
         Assert.Equal(TimeSpan.FromMinutes(2), gm.NextFreeGift - gm.LastFreeGift);
         var waits = new[] { TimeSpan.FromMinutes(5), TimeSpan.FromMinutes(30), TimeSpan.FromHours(6), TimeSpan.FromHours(6) };
         foreach (TimeSpan wait in waits) {

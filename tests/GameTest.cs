@@ -18,8 +18,17 @@ public abstract class GameTest : IDisposable
 
     public void Dispose() { Host.Reset(); }
 
-    protected static void Run(float seconds) {
-        for (float t = 0; t < seconds; t += 1 / 60f) Host.Step(1 / 60f);
+    // From the intro through the main menu's Play to the game's own start, 2 s after the game scene loads, then the
+    // pre-game screen's Play, which starts the run again and closes that screen; the ship is the roster's shipIndex.
+    protected HyperspaceShip Play(int shipIndex = 0) {
+        Game.Start(DataPath);
+        Game.Run(3);
+        ShipManager.Singleton.CurrentShipIndex = shipIndex;
+        Game.Click("playButton");
+        Until(() => GameManager.Singleton.State == GameManager.GameState.Started);
+        Game.Click("playButton");
+        Game.Run(1 / 60f);
+        return HyperspaceShip.Singleton;
     }
 
     protected static void Until(Func<bool> done, float seconds = 200) {

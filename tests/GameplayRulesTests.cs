@@ -13,16 +13,6 @@ public class GameplayRulesTests : GameTest
     static HyperspaceShip Ship { get { return HyperspaceShip.Singleton; } }
     static GameManager Gm { get { return GameManager.Singleton; } }
 
-    // From the intro through the main menu's and the pre-game screen's Play to a started run.
-    void Play() {
-        Game.Start(DataPath);
-        Game.Run(3);
-        Game.Click("playButton");
-        Game.Run(1.5f);
-        Game.Click("playButton");
-        Game.Run(2.5f);
-    }
-
     // A started run whose tunnels hold only what the test places.
     void Alone() {
         Play();
@@ -364,6 +354,7 @@ public class GameplayRulesTests : GameTest
         EventManager.OnShake += onShake;
         string printed;
         try {
+            Game.Run(1); // the ship takes no hit in the second after the start
             Place<Obstacle>("rock", 10);
             Game.Run(1.2f);
             Assert.False(Ship.shieldEffect.activeSelf);

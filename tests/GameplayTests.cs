@@ -16,16 +16,6 @@ public class GameplayTests : GameTest
         }
     }
 
-    // From the main menu's Play to the game's own start, 2 s after the game scene loads.
-    static HyperspaceShip Play(string dataPath, int shipIndex = 0) {
-        Game.Start(dataPath);
-        Game.Run(3);
-        ShipManager.Singleton.CurrentShipIndex = shipIndex;
-        Game.Click("playButton");
-        Until(() => GameManager.Singleton.State == GameManager.GameState.Started);
-        return HyperspaceShip.Singleton;
-    }
-
     static Projectile[] Shots(GameEnt owner) {
         return GameEnt.sEnts.OfType<Projectile>().Where(p => p.gameObject.activeInHierarchy && p.owner == owner.collider).ToArray();
     }
@@ -76,7 +66,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void TunnelsAreAppendedAndRecycledAsTheShipFliesWhileTheDifficultyRampsUpTheSpeed() {
-        HyperspaceShip ship = Play(DataPath);
+        HyperspaceShip ship = Play();
         ship.ignoreDamage = true;
         HyperspaceManager hm = HyperspaceManager.Singleton;
         Assert.True(PoolManager.Pools.ContainsKey("ents") && PoolManager.Pools.ContainsKey("effects"));
@@ -112,7 +102,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void TouchOrTiltSteersTheShipAndTheCameraTrailsItWithTiltShakeAndAPullOutOnDamage() {
-        HyperspaceShip ship = Play(DataPath);
+        HyperspaceShip ship = Play();
         Transform cam = Camera.main.transform, anchor = Game.Find("cameraAnchor").transform;
         Func<float> behind = () => Vector3.Dot(anchor.position - cam.position, anchor.forward);
         Func<float> look = () => Vector3.Dot(cam.forward.normalized, anchor.forward);
@@ -160,7 +150,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void TheShipFiresAtTheNearestEnemyAheadShowingItsCrosshairAndTheHitsAreCreditedToIt() {
-        HyperspaceShip ship = Play(DataPath);
+        HyperspaceShip ship = Play();
         var targets = new List<GameEnt>();
         var owners = new List<Collider>();
         EventManager.TargetChanged onTarget = e => targets.Add(e);
@@ -192,7 +182,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void TheShipTargetsEnemiesWithinRangeAndAngleElseAGateWhileANearerBossComesFirst() {
-        HyperspaceShip ship = Play(DataPath);
+        HyperspaceShip ship = Play();
         ship.autoFire = false;
         Game.Run(1);
         var targets = new List<GameEnt>();
@@ -220,7 +210,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void TheWeaponWaitsItsDelayAndFiresAVolleyOnlyWithEnergyForAllItsSpreadShots() {
-        HyperspaceShip ship = Play(DataPath);
+        HyperspaceShip ship = Play();
         ship.autoFire = false;
         Weapon w = ship.weapon;
         w.shotEnergyReplenishRate = 0;
@@ -249,7 +239,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void ShotsHomeInOnTheirTargetSpiralStunAndSplash() {
-        HyperspaceShip ship = Play(DataPath, 1); // its weapon fires homing shots
+        HyperspaceShip ship = Play(1); // its weapon fires homing shots
         ship.autoFire = false;
         Game.Run(1);
         WarpShip drone = Place<WarpShip>("drone", 30, 25);
@@ -285,7 +275,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void ShotsDieOutOfTimeOutOfTheLevelOrLeftBehindTheShip() {
-        HyperspaceShip ship = Play(DataPath);
+        HyperspaceShip ship = Play();
         ship.autoFire = false;
         Func<GameObject> fire = () => {
             GameObject shot = ship.weapon.Fire(ship.movement);
@@ -316,7 +306,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void KillsScoreTheirPointsCountedUpOnTheHudAndThreeInARowShowTheStreakUntilTwoSecondsPass() {
-        HyperspaceShip ship = Play(DataPath);
+        HyperspaceShip ship = Play();
         GameManager gm = GameManager.Singleton;
         GameInterface hud = GameInterface.Singleton;
         for (int i = 1; i <= 3; i++) {
@@ -342,7 +332,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void EveryTwentiethKillAndEveryThirtySecondsAliveInARunEarnAnAchievementWorthTen() {
-        HyperspaceShip ship = Play(DataPath);
+        HyperspaceShip ship = Play();
         ship.ignoreDamage = true;
         GameManager gm = GameManager.Singleton;
         WarpShip drone = Place<WarpShip>("drone", 40);
@@ -374,7 +364,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void ACriticalHitBlinksTheEnemyAndDealsOneMorePointUnlessItsCountdownRuns() {
-        HyperspaceShip ship = Play(DataPath);
+        HyperspaceShip ship = Play();
         ship.autoFire = false;
         Game.Run(1);
         WarpShip drone = Place<WarpShip>("drone", 40);
@@ -395,7 +385,7 @@ public class GameplayTests : GameTest
 
     [Fact]
     public void KilledEnemiesDropLootByTheirNormalizedRates() {
-        HyperspaceShip ship = Play(DataPath);
+        HyperspaceShip ship = Play();
         WarpShip template = Host.Objects().First(go => go.name == "drone" && go.transform.parent.name == "templates").GetComponent<WarpShip>();
         template.lootDrops = new[] { template.lootDrops[0], null };
         template.dropRates = new[] { 1f, 3f };

@@ -17,22 +17,12 @@ public class ServicesTests : GameTest
         return t.Find("Name").GetComponent<UILabel>().text + " " + t.Find("Score").GetComponent<UILabel>().text + " " + t.Find("Rank").GetComponent<UILabel>().text;
     }
 
-    // From the intro to the game over, starting the run with Play on the main menu and the pre-game screen.
-    static void PlayARun(Action whilePlaying = null) {
-        Game.Run(3);
-        Game.Click("playButton");
-        Game.Run(1.5f);
-        Game.Click("playButton");
-        Game.Run(2.5f);
-        if (whilePlaying != null) whilePlaying();
-        for (int i = 0; i < 180 && GameManager.Singleton.State != GameManager.GameState.Ended; i++) Game.Run(1);
-    }
-
     [Fact]
     public void AnalyticsLogsEachScreenAsItStartsAndTheGamesStartAndEnd() {
         string printed = Printed(() => {
-            Game.Start(DataPath);
-            PlayARun();
+            Play();
+            Until(() => GameManager.Singleton.State == GameManager.GameState.Ended);
+            Game.Run(2);
         });
         foreach (string screen in new[] { "IntroMenu", "MainMenu", "GameMenu", "GameoverMenu" })
             Assert.Contains("[UnityAnalytics] CustomEvent screen action=view, name=" + screen + "\n", printed);
@@ -41,7 +31,7 @@ public class ServicesTests : GameTest
         Assert.Single(Host.Objects(), g => g.GetComponent<AnalyticsManager>() != null);
         // The score goes to no leaderboard in this build.
         Assert.DoesNotContain("[Social] ReportScore", printed);
-        Assert.Contains("[UnityAnalytics] StartSDK YOUR_UNITY_ANALYTICS_PROJECT_ID", Printed(() => { Build.Add<UnityAnalyticsIntegration>("analytics"); Host.Step(1 / 60f); }));
+        Assert.Contains("[UnityAnalytics] StartSDK YOUR_UNITY_ANALYTICS_PROJECT_ID", printed);
     }
 
     [Fact]
@@ -72,12 +62,13 @@ public class ServicesTests : GameTest
         try {
             Printed(() => { Everyplay.RaiseUploadDidComplete(1); Everyplay.StopRecording(); });
             int staleHandlers = shared;
-            Game.Start(DataPath);
-            string printed = Printed(() => PlayARun(() => {
+            string printed = Printed(() => {
+                Play();
                 Game.Click("pauseButton");
                 Game.Run(0.5f);
                 Game.Click("playButton");
-            }));
+                Until(() => GameManager.Singleton.State == GameManager.GameState.Ended);
+            });
             Assert.Equal(new[] {
                 "[Everyplay] SetTargetFPS 60", "[Everyplay] StartRecording", "[Everyplay] PauseRecording", "[Everyplay] ResumeRecording",
                 "[Everyplay] SetMetadata score=" + GameManager.Singleton.CurrentScore, "[Everyplay] StopRecording",
@@ -154,7 +145,7 @@ public class ServicesTests : GameTest
         Texture old = preview.mainTexture = new Texture2D(4, 4, TextureFormat.RGB24, false);
         preview.transform.localScale = Vector3.zero;
         preview.StartCoroutine(ScreenshotTools.LoadScreenshot("none.png", preview));
-        Run(0.1f);
+        Game.Run(0.1f);
         Assert.Same(old, preview.mainTexture);
         Assert.Equal(Vector3.zero, preview.transform.localScale);
     }

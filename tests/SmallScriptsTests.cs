@@ -31,13 +31,13 @@ public class SmallScriptsTests : GameTest
         item.autoStart = true;
         item.gameObject.SetActive(true);
 
-        Run(0.45f);
+        Game.Run(0.45f);
         Assert.Empty(anim.triggers);
         Assert.False(glow.gameObject.activeSelf);
-        Run(0.25f);
+        Game.Run(0.25f);
         Assert.Equal(new[] { "Pressed", "Release" }, anim.triggers);
         Assert.True(glow.transform.localScale.x > 1.5f);
-        Run(0.5f);
+        Game.Run(0.5f);
         Assert.Equal(Vector3.one, glow.transform.localScale);
         Assert.Equal(AnimationOrTween.Direction.Reverse, glow.direction);
     }
@@ -48,17 +48,17 @@ public class SmallScriptsTests : GameTest
         Animator anim = item.gameObject.AddComponent<Animator>();
         item.loop = true;
         item.gameObject.SetActive(true);
-        Run(1);
+        Game.Run(1);
         Assert.Empty(anim.triggers);
 
         item.Jiggle();
-        Run(2.1f);
+        Game.Run(2.1f);
         Assert.Equal(4, anim.triggers.Count);
         item.gameObject.SetActive(false);
         item.Jiggle();
-        Run(2);
+        Game.Run(2);
         item.gameObject.SetActive(true);
-        Run(1);
+        Game.Run(1);
         Assert.Equal(4, anim.triggers.Count);
     }
 
@@ -66,7 +66,7 @@ public class SmallScriptsTests : GameTest
     public void RotatableObjectSpinsAtItsRatePlusAddedDegrees() {
         RotatableObject spinner = Build.Add<RotatableObject>("planet");
         spinner.angleY = 90;
-        Run(1);
+        Game.Run(1);
         Near(90, spinner.transform.rotation.eulerAngles.y, 2);
         spinner.AddDegrees(new Vector3(0, 45, 0));
         Host.Step(1 / 60f);
@@ -78,7 +78,7 @@ public class SmallScriptsTests : GameTest
         RotatableObject still = Build.Add<RotatableObject>("still");
         still.transform.rotation = Quaternion.Euler(0, 30, 0);
         still.AddDegrees(new Vector3(10, 0, 0));
-        Run(0.5f);
+        Game.Run(0.5f);
         Assert.Equal(Quaternion.Euler(0, 30, 0), still.transform.rotation);
     }
 
@@ -167,11 +167,11 @@ public class SmallScriptsTests : GameTest
         cam.transform.rotation = Quaternion.Euler(0, 90, 0);
         TiltTransform tilt = cam.AddComponent<TiltTransform>();
         Host.SetAcceleration(new Vector3(1, 0, 0));
-        Run(3);
+        Game.Run(3);
         Assert.InRange(tilt.CurrentTilt.eulerAngles.y, 9, 10);
         Assert.Equal(Quaternion.Euler(0, 90, 0) * tilt.CurrentTilt, cam.transform.rotation);
         Host.SetAcceleration(Vector3.zero);
-        Run(6);
+        Game.Run(6);
         Assert.True(Quaternion.Dot(Quaternion.Euler(0, 90, 0), cam.transform.rotation) > 0.99999f);
     }
 
@@ -180,7 +180,7 @@ public class SmallScriptsTests : GameTest
         TiltTransform tilt = Build.Add<TiltTransform>("camera");
         tilt.applyDirectly = false;
         Host.SetAcceleration(new Vector3(0, 0.5f, 0));
-        Run(0.5f);
+        Game.Run(0.5f);
         Assert.InRange(tilt.CurrentTilt.eulerAngles.x, 1, 5);
         Near(0, tilt.CurrentTilt.eulerAngles.y, 0.01f);
         Assert.Equal(Quaternion.identity, tilt.transform.rotation);
@@ -192,9 +192,9 @@ public class SmallScriptsTests : GameTest
         Material shared = new Material("band");
         band.AddComponent<MeshRenderer>().sharedMaterial = shared;
         band.AddComponent<ScrollingUVs>().uvAnimationRate = new Vector2(0.75f, -0.75f);
-        Run(1);
+        Game.Run(1);
         Assert.Equal(Vector2.zero, shared.GetTextureOffset("_MainTex"));
-        Run(1);
+        Game.Run(1);
         Vector2 offset = band.renderer.sharedMaterial.GetTextureOffset("_MainTex");
         Near(0.5f, offset.x, 0.03f);
         Near(-0.5f, offset.y, 0.03f);
@@ -205,9 +205,9 @@ public class SmallScriptsTests : GameTest
         MeshRenderer r = Build.Add<MeshRenderer>("band");
         r.sharedMaterial = new Material("band");
         r.gameObject.AddComponent<ScrollingUVs>().textureName = "_Glow";
-        Run(0.5f);
+        Game.Run(0.5f);
         r.enabled = false;
-        Run(0.5f);
+        Game.Run(0.5f);
         Near(0.5f, r.sharedMaterial.GetTextureOffset("_Glow").x, 0.02f);
     }
 
@@ -220,7 +220,7 @@ public class SmallScriptsTests : GameTest
         restart.gameObject.SetActive(true);
         Host.Step(0.01f);
         Assert.Equal(-5f, trail.time);
-        Run(0.05f);
+        Game.Run(0.05f);
         Assert.Equal(5f, trail.time);
     }
 
@@ -229,9 +229,9 @@ public class SmallScriptsTests : GameTest
         DisableAfterTime d = Off<DisableAfterTime>("flash");
         d.lifetime = 1;
         d.gameObject.SetActive(true);
-        Run(0.9f);
+        Game.Run(0.9f);
         Assert.True(d.gameObject.activeSelf);
-        Run(0.2f);
+        Game.Run(0.2f);
         Assert.False(d.gameObject.activeSelf);
     }
 
@@ -240,12 +240,12 @@ public class SmallScriptsTests : GameTest
         DisableAfterTime d = Off<DisableAfterTime>("flash");
         d.lifetime = 1;
         d.gameObject.SetActive(true);
-        Run(0.5f);
+        Game.Run(0.5f);
         d.gameObject.SetActive(false);
         d.gameObject.SetActive(true);
-        Run(0.8f);
+        Game.Run(0.8f);
         Assert.True(d.gameObject.activeSelf);
-        Run(0.3f);
+        Game.Run(0.3f);
         Assert.False(d.gameObject.activeSelf);
     }
 
@@ -269,10 +269,10 @@ public class SmallScriptsTests : GameTest
         UnscaledTimeParticle p = Build.Add<UnscaledTimeParticle>("sparkle");
         ParticleSystem ps = p.gameObject.AddComponent<ParticleSystem>();
         Time.timeScale = 0;
-        Run(0.5f);
+        Game.Run(0.5f);
         Near(0.5f, ps.time, 0.02f);
         Time.timeScale = 1;
-        Run(0.5f);
+        Game.Run(0.5f);
         Near(0.5f, ps.time, 0.02f);
     }
 
@@ -286,11 +286,11 @@ public class SmallScriptsTests : GameTest
         bit.lifetime = 1;
         bit.hide = true;
         bit.gameObject.SetActive(true);
-        Run(0.5f);
+        Game.Run(0.5f);
         Near(3.5f, bit.transform.localPosition.x, 0.1f);
         Near(3.75f, bit.transform.localPosition.y, 0.15f);
         Assert.NotEqual(Quaternion.identity, bit.transform.localRotation);
-        Run(0.6f);
+        Game.Run(0.6f);
         Assert.False(bit.gameObject.activeSelf);
         bit.gameObject.SetActive(true);
         Assert.Equal(new Vector3(1, 0, 0), bit.transform.localPosition);
@@ -309,12 +309,12 @@ public class SmallScriptsTests : GameTest
         bit.minHeight = -1;
         bit.lifetime = 0.5f;
         bit.gameObject.SetActive(true);
-        Run(0.5f);
+        Game.Run(0.5f);
         Assert.Equal(Vector3.zero, bit.transform.position);
         Assert.True(anim.enabled);
         bit.BeginSimulation();
         Assert.False(anim.enabled);
-        Run(2);
+        Game.Run(2);
         Assert.Equal(-1f, bit.transform.position.y);
         Assert.True(bit.gameObject.activeSelf);
     }
@@ -342,9 +342,9 @@ public class SmallScriptsTests : GameTest
         Assert.Equal(Quaternion.Euler(0, 0, 45), loose.rotation);
         Assert.Equal(jaw.position, held.position);
 
-        Run(1.9f);
+        Game.Run(1.9f);
         Assert.True(loose.gameObject.activeSelf && held.gameObject.activeSelf);
-        Run(0.2f);
+        Game.Run(0.2f);
         Assert.False(loose.gameObject.activeSelf || held.gameObject.activeSelf);
     }
 
@@ -365,18 +365,10 @@ public class SmallScriptsTests : GameTest
         Assert.Equal(new Vector3(0, 2, 0), Game.Find("spark(Clone)").transform.position);
     }
 
-    void StartARun() {
-        Game.Start(DataPath);
-        Game.Run(3);
-        Game.Click("playButton");
-        Game.Run(1.5f);
-        Game.Click("playButton");
-        Game.Run(6);
-    }
-
     [Fact]
     public void LookAtPlayerKeepsEachEnemysEyeOnTheShip() {
-        StartARun();
+        Play();
+        Game.Run(3.5f);
         Transform[] eyes = Host.Objects().Where(g => g.name == "eye" && g.activeInHierarchy).Select(g => g.transform).ToArray();
         Host.Step(1 / 60f);
         Vector3 ship = HyperspaceShip.Singleton.transform.position;
@@ -387,10 +379,11 @@ public class SmallScriptsTests : GameTest
 
     [Fact]
     public void SplineLineRendererTracesTheTunnelAheadOfTheShipAtItsDepthAndAngle() {
-        StartARun();
+        Play();
+        Game.Run(3.5f);
         SplineLineRenderer line = HyperspaceShip.Singleton.targetLine;
-        for (int i = 0; i < 180 && GameManager.Singleton.State != GameManager.GameState.Ended; i++) Run(1);
-        Run(2);
+        Until(() => GameManager.Singleton.State == GameManager.GameState.Ended);
+        Game.Run(2);
         Vector3[] points = line.GetComponent<LineRenderer>().positions;
         Assert.Equal(10, points.Length);
         for (int i = 0; i < points.Length; i++) {

@@ -251,9 +251,9 @@ public class StoreTests : GameTest
         swipe.OnSwipeStarted = () => started++;
         foreach (Vector3 at in new[] { new Vector3(outX, outY), new Vector3(inX, inY) }) {
             Host.SetMouse(true, at);
-            Run(0.05f);
+            Game.Run(0.05f);
             Host.SetMouse(false, at);
-            Run(0.05f);
+            Game.Run(0.05f);
         }
         Assert.Equal(1, started);
     }
