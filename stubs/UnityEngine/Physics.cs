@@ -27,7 +27,7 @@ namespace UnityEngine
                 return 0.5f * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
             }
         }
-        internal virtual Vector3 Center { get { return transform.position; } }
+        internal Vector3 Center { get { return transform.position; } }
         internal bool Live { get { return m_Enabled && !destroyed && gameObject.activeInHierarchy; } }
     }
 
