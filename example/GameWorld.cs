@@ -340,7 +340,7 @@ public static class GameWorld
         WarpShip h = Enemy<WarpShip>(Template("heavyDrone"), WarpShip.Subtype.HeavyDrone, 4, 25, -6, 8, 1.8f);
         h.weapon = Gun(h.gameObject, "gun", enemyShot, 1f);
         h.enableShield = true;
-        h.shieldAttackDuration = 1.5f;
+        h.shieldAttackDuration = 0.75f; // up again before its gun is
         h.tweenDeath = true;
         heavy = h.transform;
 

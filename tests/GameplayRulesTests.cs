@@ -31,11 +31,11 @@ public class GameplayRulesTests : GameTest
         return GameEnt.sEnts.Where(e => e.name == name + "(Clone)" && e.gameObject.activeInHierarchy);
     }
 
-    // The offsets of the shots named so as they are fired (pooled shots come back), frame by frame.
-    static List<float> Fired(string shot, int count) {
+    // The offsets of the shots named so as they are fired (pooled shots come back), frame by frame, for at most `seconds`.
+    static List<float> Fired(string shot, int count, float seconds = float.MaxValue) {
         var offsets = new List<float>();
         var live = new HashSet<GameEnt>();
-        while (offsets.Count < count) {
+        for (float run = 0; offsets.Count < count && run < seconds; run += 1 / 60f) {
             Game.Run(1 / 60f);
             var now = Live(shot).ToList();
             offsets.AddRange(now.Where(s => !live.Contains(s)).Select(s => s.movement.Offset - Ship.Offset));
@@ -216,13 +216,18 @@ public class GameplayRulesTests : GameTest
 
         next.gameObject.SetActive(false);
         WarpShip heavy = Place<WarpShip>("heavyDrone", 40);
+        heavy.criticalHitProbability = 0;
         Game.Run(0.2f);
         heavy.TakeDamage(1, Ship);
         Assert.Equal(4, heavy.Health);
         Until(() => heavy.anim.triggers.Contains("enemyWarpTell"), 3);
         float tell = Time.time;
-        Until(() => !heavy.shieldEffect.gameObject.activeSelf, 3);
-        Assert.InRange(Time.time - tell, 1.5f, 1.53f);
+        Assert.False(heavy.shieldEffect.gameObject.activeSelf);
+        heavy.TakeDamage(1, Ship);
+        Assert.Equal(3, heavy.Health);
+        Until(() => heavy.shieldEffect.gameObject.activeSelf, 3);
+        Assert.InRange(Time.time - tell, 0.75f, 0.78f);
+        Game.Run(0.1f);
         heavy.TakeDamage(1, Ship);
         Assert.Equal(3, heavy.Health);
     }
@@ -234,6 +239,9 @@ public class GameplayRulesTests : GameTest
         Place<Formation>("wave", 60);
         var rows = Live("fodder").GroupBy(e => e.movement.Distance).OrderBy(g => g.Key).Select(g => g.Count());
         Assert.Equal(new[] { 4, 3 }, rows);
+        Game.Run(0.5f);
+        foreach (var row in Live("fodder").GroupBy(e => e.movement.startDistance))
+            Assert.Single(row.Select(e => Mathf.RoundToInt(100 * (e.movement.Offset - e.movement.startOffset))).Distinct());
         foreach (GameEnt e in Live("fodder").ToArray()) e.gameObject.SetActive(false);
 
         Place<Formation>("wall", 40);
@@ -276,6 +284,8 @@ public class GameplayRulesTests : GameTest
         float last = Time.time;
         Until(() => !octopus.gameObject.activeSelf, 1);
         Assert.InRange(Time.time - last, 0.5f, 0.53f);
+        Assert.Same(octopus, Place<Octopus>("octopus", 40)); // its next life attacks again
+        Assert.Single(Fired("enemyShot", 1, 1));
     }
 
     [Fact]
@@ -335,6 +345,27 @@ public class GameplayRulesTests : GameTest
         Game.Run(0.1f);
         Assert.Equal(1, near.Health);
         Assert.Equal(2, far.Health);
+    }
+
+    [Fact]
+    public void ASideKillShowsAPooledEffectAndTheNextLifeKeepsOneDeathEffectOfItsOwn() {
+        Alone();
+        Ship.autoFire = false;
+        WarpShip drone = Place<WarpShip>("drone", 30);
+        drone.criticalHitProbability = 0;
+        drone.poolDestroyedPrefab = false;
+        drone.Restart();
+        Game.Run(0.2f);
+        GameEnt left = new GameObject("left").AddComponent<GameEnt>();
+        left.transform.position = drone.transform.position + 5 * Vector3.left;
+        Func<int> own = () => Host.Objects().Count(go => go.name == "boom(Clone)" && go.transform.parent == null);
+        Func<int> sides = () => Host.Objects().Count(go => go.name == "boomSide(Clone)");
+        drone.TakeDamage(drone.health, left);
+        int pooled = sides();
+        Assert.Same(drone, Place<WarpShip>("drone", 30));
+        Game.Run(1 / 60f);
+        Assert.Equal(1, own());
+        Assert.Equal(pooled, sides());
     }
 
     [Fact]

@@ -76,6 +76,11 @@ public class GameplayTests : GameTest
         // zone 1 of the start tunnel: every 25 from 60 up to (not on) its end at 200
         var placed = GameEnt.sEnts.Where(e => e.gameObject.activeInHierarchy && e is WarpShip && e.movement.Distance < 200).Select(e => Mathf.RoundToInt(e.movement.Distance));
         Assert.Equal(new[] { 85, 110, 135, 160, 185 }, placed.OrderBy(d => d));
+        Transform rock = Host.Objects().First(go => go.name == "rock" && go.transform.parent.name == "templates").transform;
+        start.zones = new[] { new Zone { spacing = 20, totalDistance = 30, ents = new[] { new Zone.ZoneEnt { prefab = rock, p = 1, isCentered = true } } } };
+        start.CreateZones(0);
+        Vector3 centre = start.Spline.InterpolateByDistance(20);
+        Assert.Contains(GameEnt.sEnts, e => e.name == "rock(Clone)" && e.gameObject.activeInHierarchy && Vector3.Distance(e.transform.position, centre) < 0.01f);
 
         var appended = new List<HyperspaceGenerator>();
         var seen = new HashSet<Transform>();
@@ -86,6 +91,11 @@ public class GameplayTests : GameTest
                 Tunnel tunnel = last.transform.parent.GetComponent<Tunnel>();
                 Assert.True(GameManager.Singleton.CurrentDifficulty >= tunnel.minDifficulty, tunnel.name);
                 Assert.Equal(21, last.Spline.Count);
+                Assert.InRange(last.TotalDistance, 200, 260);
+                Vector3 at;
+                Quaternion turn;
+                hm.InterpolateByDistance(last.startDistance + 100, out at, out turn);
+                Assert.True(turn == hm.GetOrientationFast(last.startDistance + 100));
                 Assert.Contains(GameEnt.sEnts, e => e.gameObject.activeInHierarchy && e.movement != null && e.movement.Distance > last.startDistance);
                 Assert.False(hm.tunnelPrefabs.Contains(last.transform.parent));
             }
@@ -228,13 +238,19 @@ public class GameplayTests : GameTest
         Assert.NotNull(w.Fire(ship.movement));
         Assert.Equal(new[] { -120f, 0, 120 }, Shots(ship).Select(p => p.movement.torque).OrderBy(t => t));
         Assert.All(Shots(ship), p => Assert.Equal(ship.Offset, p.movement.Offset));
-        Assert.Equal(2, w.shotEnergy);
+        Assert.Equal(0, w.shotEnergy);
         Game.Run(2);
         w.shotRadius = 5;
         w.shotEnergy = 3;
         w.Fire(ship.movement);
         Assert.Equal(3, Shots(ship).Select(p => p.movement.Offset).Distinct().Count());
-        Assert.All(Shots(ship), p => Assert.InRange(p.movement.Offset, ship.Offset - 15, ship.Offset + 15));
+        Assert.All(Shots(ship), p => Assert.InRange(p.movement.Offset, ship.Offset - 5, ship.Offset + 5));
+        GameObject ball = Build.Prefab("ball"); // a shot with no Projectile of its own
+        ball.AddComponent<SphereCollider>();
+        w.projectilePrefab = ball;
+        Game.Run(1);
+        w.shotEnergy = 3;
+        Assert.NotNull(w.Fire(ship.movement));
     }
 
     [Fact]
@@ -265,6 +281,7 @@ public class GameplayTests : GameTest
         Assert.Equal(Projectile.Movement.Spiral, shot.movementTrajectory);
         Game.Run(0.05f);
         Assert.NotEqual(ship.Offset, shot.movement.Offset);
+        Assert.InRange(Mathf.Abs(shot.movement.Offset - ship.Offset), 0, 0.05f); // at most spiralHeight a second
         Until(() => a.Health < 5);
         Assert.True(a.stunnedEffect.gameObject.activeSelf);
         Game.Run(0.1f);

@@ -381,6 +381,16 @@ public class MenuTests : GameTest
         EventManager.OnCompletedStartFade += onStart;
         EventManager.OnCompletedEndFade += onEnd;
         try {
+            ScreenFade startOnly = Build.Add<ScreenFade>("startOnly"), endOnly = Build.Add<ScreenFade>("endOnly");
+            startOnly.startEffect = Build.Obj("startOnlyEffect");
+            endOnly.endEffect = Build.Obj("endOnlyEffect");
+            Game.Run(1.1f);
+            EventManager.TriggerBeginEndFade("endOnly");
+            Game.Run(1.1f);
+            Assert.Equal(new[] { 1, 1 }, new[] { started, ended });
+            Assert.Empty(Host.Exceptions);
+            started = ended = 0;
+
             Game.Start(DataPath);
             Game.Run(0.25f);
             Assert.NotNull(Game.Find("spotlightStart"));

@@ -85,7 +85,9 @@ public class SmallScriptsTests : GameTest
     [Fact]
     public void ScreenAspectRatioFOVWidensTheViewOnScreensNarrowerThanItsReference() {
         Host.SetScreen(1024, 768);
-        Near(80, Build.Add<ScreenAspectRatioFOV>("cam").camera.fieldOfView, 0.01f);
+        Near(75.18f, Build.Add<ScreenAspectRatioFOV>("cam").camera.fieldOfView, 0.01f);
+        Host.SetScreen(720, 1280);
+        Near(122.6f, Build.Add<ScreenAspectRatioFOV>("cam").camera.fieldOfView, 0.05f);
         Host.SetScreen(1280, 720);
         Near(60, Build.Add<ScreenAspectRatioFOV>("cam").camera.fieldOfView, 0.01f);
     }
@@ -98,7 +100,7 @@ public class SmallScriptsTests : GameTest
         free.scaleRate = 2;
         free.gameObject.SetActive(true);
         Host.SetScreen(1280, 720);
-        Near(60 * 2 * (16 / 9f) / (2560 / 1080f), free.camera.fieldOfView, 0.01f);
+        Near(81.79f, free.camera.fieldOfView, 0.01f);
     }
 
     [Fact]

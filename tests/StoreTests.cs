@@ -91,6 +91,23 @@ public class StoreTests : GameTest
         Assert.True(Takes("buyButton") && !Shown("purchaseBg") && Shown("locked"));
         Assert.Equal("1:20", Text("shipsCollected"));
         Assert.Empty(Host.Exceptions);
+
+        var shown = new List<int>();
+        System.Action<int, int> onSelection = List.OnSelection;
+        List.SmoothScrollTo(10, 10, 1);
+        Game.Run(0.25f);
+        List.OnSelection = (from, to) => { shown.Add(to); onSelection(from, to); };
+        List.SmoothScrollTo(2, 2, 1); // the first scroll gives way
+        Game.Run(1.5f);
+        Assert.DoesNotContain(10, shown);
+        Assert.Equal(2, List.CurrentSelection);
+
+        Transform slots = List.transform;
+        slots.GetChild(3).gameObject.SetActive(false);
+        List.PositionItems();
+        Assert.Equal(18 * 250, slots.GetChild(19).localPosition.x);
+        List.ScrollTo(18);
+        Assert.Equal(18, List.CurrentSelection);
     }
 
     [Fact]
@@ -211,9 +228,12 @@ public class StoreTests : GameTest
             Game.Run(2);
 
             Game.Find("playButton").GetComponent<Collider>().enabled = false;
+            GameObject videoBg = Game.Find("MainMenu").GetComponent<MainMenu>().videoBg.gameObject;
+            videoBg.SetActive(true);
             AdManager.TriggerDidDismissVideo();
             Game.Run(2);
             Assert.True(Takes("playButton"));
+            Assert.False(videoBg.activeSelf);
             Assert.Equal("MainMenu", ScreenManager.CurrentScreen);
             Assert.Equal(0, WinPrizeMenu.FreePrizes);
             Assert.Empty(Host.Exceptions);
@@ -247,7 +267,7 @@ public class StoreTests : GameTest
         Host.SetScreen(1280, 720);
         SwipeDetector swipe = new GameObject("swipe").AddComponent<SwipeDetector>();
         swipe.screenTarget = target;
-        int started = 0;
+        int started = 0, moved = 0;
         swipe.OnSwipeStarted = () => started++;
         foreach (Vector3 at in new[] { new Vector3(outX, outY), new Vector3(inX, inY) }) {
             Host.SetMouse(true, at);
@@ -256,6 +276,12 @@ public class StoreTests : GameTest
             Game.Run(0.05f);
         }
         Assert.Equal(1, started);
+        swipe.OnSwipeProgress = delta => moved++;
+        Host.SetMouse(true, new Vector3(outX, outY));
+        Game.Run(0.05f);
+        Host.SetMouse(true, new Vector3(inX, inY)); // dragged in from outside: no swipe
+        Game.Run(0.05f);
+        Assert.Equal(0, moved);
     }
 
     [Theory]

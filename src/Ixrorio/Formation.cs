@@ -161,6 +161,10 @@ namespace Ixrorio
 			}
 
 			int activeCount = 0;
+			// t advances once a frame, so every ent shares one wave whatever their number.
+			if (snaking) {
+				t += frequency * Time.deltaTime;
+			}
 			for (int i = 0; i < ents.Count; i++) {
 				if (ents[i] == null)
 				{
@@ -173,9 +177,6 @@ namespace Ixrorio
 
 				ents[i].Offset = ents[i].startOffset + movement.Offset;
 				if (snaking) {
-					// t advances once per active ent each frame, so the snake's speed grows with
-					// the number of ents still alive.
-					t += frequency * Time.deltaTime;
 					// The phase lags by row distance times curvature, which makes later rows trail
 					// the wave.
 					ents[i].Offset += amplitude * Mathf.Sin(t - (ents[i].startDistance * curvature));

@@ -115,8 +115,7 @@ namespace Ixrorio {
 			// spawner effect
 			if(collectEffectPrefab!=null) {
 				Transform collectInstance = PathologicalGames.PoolManager.Pools["effects"].Spawn(collectEffectPrefab,target.position,Quaternion.identity);
-				// The despawn is set for one second after spawning. A collect duration longer than
-				// that is cut short by the check above.
+				// The despawn is set for one second after spawning.
 				PathologicalGames.PoolManager.Pools["effects"].Despawn(collectInstance,1f);
 			}
 		}
@@ -124,7 +123,8 @@ namespace Ixrorio {
 		private void AnimateWheelReward(SpinWheelReward reward,Transform target) {
 			if(reward.collectedPrefab!=null) {
 				Transform collectInstance = PathologicalGames.PoolManager.Pools["effects"].Spawn(reward.collectedPrefab,showSpinWheelEffect.transform.position,Quaternion.identity);
-				PathologicalGames.PoolManager.Pools["effects"].Despawn(collectInstance,1f);
+				// Despawned one second after its flight, so the flight is never cut short.
+				PathologicalGames.PoolManager.Pools["effects"].Despawn(collectInstance,reward.collectDuration+1f);
 
 				if(collectInstance!=null && reward.collectedEndPrefab!=null) {
 					// The amount passed is always 0 and AnimateTransform does not use it.

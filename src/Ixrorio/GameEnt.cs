@@ -488,9 +488,12 @@ public class GameEnt : MonoBehaviour
         // death effect
         if (showEffect) {
             if (sideDeath && sideDestroyedPrefab != null) {
-                // A side death always spawns from the pool, whatever poolDestroyedPrefab says.
-                destroyEffectInstance = PoolManager.Pools["effects"].Spawn(sideDestroyedPrefab);
-                PoolManager.Pools["effects"].Despawn(destroyEffectInstance,2);
+                // A side death always spawns from the pool, whatever poolDestroyedPrefab says, and
+                // leaves an unpooled death effect ready for the next death.
+                Transform sideEffect = PoolManager.Pools["effects"].Spawn(sideDestroyedPrefab,
+                                                                      cachedTransform.position,
+                                                                      cachedTransform.rotation);
+                PoolManager.Pools["effects"].Despawn(sideEffect,2);
             } else if (poolDestroyedPrefab && destroyedPrefab != null) {
                 // use object pooling
                 destroyEffectInstance = PoolManager.Pools["effects"].Spawn(destroyedPrefab);
@@ -498,7 +501,7 @@ public class GameEnt : MonoBehaviour
             }
             // For an unpooled prefab this is the inactive instance made in PrepareEffects. It is
             // moved into place and switched on here.
-            if (destroyEffectInstance != null) {
+            if (destroyEffectInstance != null && !sideDeath) {
                 destroyEffectInstance.position = cachedTransform.position;
                 destroyEffectInstance.rotation = cachedTransform.rotation;
                 destroyEffectInstance.gameObject.SetActive(true);
@@ -650,16 +653,18 @@ public class GameEnt : MonoBehaviour
         return null;
     }
     protected virtual void Show(bool flag) {
-        // Returns early when already in the requested state. With no renderer, IsVisible is always
-        // true, so Show(true) never turns the collider back on.
+        // Returns early when already in the requested state. With no renderer, the last state
+        // asked for stands in for the renderer's.
         if (IsVisible == flag) return;
+        shown = flag;
         if (mainRenderer != null) mainRenderer.enabled = flag;
         if (collider != null) collider.enabled = flag;
     }
+    private bool shown = true;
     protected bool IsVisible {
         get {
             if (mainRenderer == null) {
-                return true;
+                return shown;
             }
             return mainRenderer.enabled;
         }

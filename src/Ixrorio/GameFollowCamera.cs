@@ -102,9 +102,9 @@ public class GameFollowCamera : MonoBehaviour {
     }
     private void OnShake(float intensity,float decay) {
         // Overlapping shakes keep the strongest intensity and the slowest nonzero decay, so a weak
-        // shake never cuts a strong one short.
+        // shake never cuts a strong one short; a shake that has died out leaves no decay behind.
+        shakeDecay = shakeDecay > 0 && shakeIntensity > 0 ? Mathf.Min(decay,shakeDecay) : decay;
         shakeIntensity = Mathf.Max(intensity,shakeIntensity);
-        shakeDecay = shakeDecay > 0 ? Mathf.Min(decay,shakeDecay) : decay;
     }
 }
 }

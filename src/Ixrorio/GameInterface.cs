@@ -47,6 +47,8 @@ namespace Ixrorio
         EnergyBar hyperspaceComboEnergyBar;
         bool enableControls = true;
         private List<Transform> activeAnimations = new List<Transform>();
+        // the running screen flash
+        Coroutine flash;
 
         /// <summary>
         /// Object awake.
@@ -237,8 +239,11 @@ namespace Ixrorio
         /// <param name="duration">Duration.</param>
         private void ScreenFlash(Color color, float duration = 0.25f)
         {
-            StopCoroutine("FlashScreen");
-            StartCoroutine(FlashScreen(color, duration));
+            if (flash != null)
+            {
+                StopCoroutine(flash);
+            }
+            flash = StartCoroutine(FlashScreen(color, duration));
         }
 
         /// <summary>
@@ -373,7 +378,10 @@ namespace Ixrorio
         void Reset()
         {
             // ScreenFlash should end 
-            StopCoroutine("ScreenFlash");
+            if (flash != null)
+            {
+                StopCoroutine(flash);
+            }
             // Clears the flash and labels left from the previous game, because this screen is
             // reused between games.
             ClearDynamicFields();
@@ -421,7 +429,7 @@ namespace Ixrorio
                 }
 
                 // Deactivating the icon makes its animation coroutine stop at its next activeSelf
-                // check without despawning it.
+                // check and despawn it.
                 o.gameObject.SetActive(false);
             }
 
@@ -544,11 +552,11 @@ namespace Ixrorio
                     PlayTween(comboTitle.gameObject);
                 }
 
-                // The meter is set to one combo-bonus step, not added to. With comboBonus 4 it
-                // shows 0.25, and it is left alone once full. comboBonus must not be zero.
+                // The meter shows the combo's way to the next bonus: with comboBonus 4, combo 3
+                // shows 0.75. It is left alone once full. comboBonus must not be zero.
                 if (hyperspaceComboEnergyBar != null && hyperspaceComboEnergyBar.ValueF < 1f && GameManager.Singleton != null)
                 {
-                    hyperspaceComboEnergyBar.ValueF = 1f / GameManager.Singleton.comboBonus;
+                    hyperspaceComboEnergyBar.ValueF = (float)(m % GameManager.Singleton.comboBonus) / GameManager.Singleton.comboBonus;
                 }
 
                 if (sp != null)
@@ -958,10 +966,11 @@ namespace Ixrorio
             while (timeElapsed < duration)
             {
                 yield return null;
-                // Stops when Reset deactivated the icon. Reset already removed it from the list,
-                // so no despawn happens here.
+                // Stops when Reset deactivated the icon. Reset already removed it from the list, so
+                // only the despawn is left.
                 if (!t.gameObject.activeSelf)
                 {
+                    PoolManager.Pools["ui"].Despawn(t);
                     yield break;
                 }
 
@@ -1037,7 +1046,7 @@ namespace Ixrorio
                 yield return null;
                 if (!t.gameObject.activeSelf || !target.gameObject.activeSelf)
                 {
-                    yield break;
+                    break;
                 }
 
                 // The target is followed every frame, because the world object can move during the

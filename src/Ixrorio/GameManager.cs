@@ -301,6 +301,7 @@ namespace Ixrorio {
 
 			EventManager.OnCoinsPickup -= OnCoinsPickup;
 			EventManager.OnEnergyPickup -= OnEnergyPickup;
+			Everyplay.UploadDidComplete -= UploadDidComplete;
 
 			// Clears the static so GameManagerSpawner can create a new instance.
 			Singleton = null;
@@ -471,11 +472,11 @@ namespace Ixrorio {
 			Combo = 0;
 			speedMultiplier = 1.0f;
 			KillStreak = 0;
+			energyRequired = startEnergyRequired;
 			Energy = 0;
 			enemiesKilled = 0;
 			timeAlive = 0;
 			currentScore = 0;
-			energyRequired = startEnergyRequired;
 			// Cancels timers left over from the last run so they don't fire into the new one.
 			CancelInvoke("ResetKillStreak");
 			CancelInvoke("ResetCombo");

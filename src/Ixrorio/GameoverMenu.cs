@@ -27,6 +27,7 @@ namespace Ixrorio {
         public string[] Tips;
 
         private int currentTip = 0;
+        private bool closing;
 
 		// Use this for initialization
 	    public override void Start () {
@@ -109,6 +110,11 @@ namespace Ixrorio {
         }
 
         void OnClose() {
+            // Closes once; a second Submit while the fade or the video runs does nothing.
+            if (closing) {
+                return;
+            }
+            closing = true;
             // Every fourth death (4, 8, 12...) shows a video when one is available; otherwise the
             // screen fades out directly.
             if ((deaths % 4 == 0) && AdManager.Singleton != null && AdManager.Singleton.HasStandardVideo()) {

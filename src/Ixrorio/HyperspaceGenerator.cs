@@ -132,9 +132,10 @@ namespace Ixrorio
 						Transform ent = zone.RandomEnt(out centered, out randomizeOffset);
 						if (ent != null)
 						{
-							// An angle of 0 is used when offset randomization is off, which still
-							// pushes non-moving ents maxSplineOffset along the up direction.
-							SpawnEnt(ent, start + dist, randomizeOffset ? Random.Range(0, 2 * Mathf.PI) : 0);
+							// A centered ent gets a negative angle, which keeps a non-moving ent on the
+							// spline centre. An angle of 0 is used when offset randomization is off,
+							// which still pushes non-moving ents maxSplineOffset along the up direction.
+							SpawnEnt(ent, start + dist, centered ? -1 : (randomizeOffset ? Random.Range(0, 2 * Mathf.PI) : 0));
 						}
 					}
 					
@@ -177,9 +178,9 @@ namespace Ixrorio
 			        offset += Vector3.forward * Random.Range(-controlPointRandomDistance, controlPointRandomDistance);
 			    }
 				
-			    // Reads Count - 1, which is the new segment itself, so the offset is applied to
-			    // its own initial position.
-			    CurvySplineSegment last = spline.ControlPoints[spline.Count - 1];
+			    // The offset is applied to the previous point; the first point has none and is
+			    // offset from its own initial position.
+			    CurvySplineSegment last = spline.ControlPoints[Mathf.Max(spline.Count - 2, 0)];
 				segment.Position = last.Transform.position + offset;
 			}
 			spline.RefreshImmediately();

@@ -241,7 +241,7 @@ namespace Ixrorio
 		{
 			HyperspaceGenerator tunnel = GetTunnelAt(distance);
 	        if ((tunnel != null) && (tunnel.Spline.IsInitialized))
-                return tunnel.Spline.GetOrientationFast(distance - tunnel.startDistance);
+                return tunnel.Spline.GetOrientationFast(tunnel.Spline.DistanceToTF(distance - tunnel.startDistance));
             return Quaternion.identity;
 		}
 		

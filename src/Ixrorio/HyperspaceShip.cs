@@ -416,6 +416,10 @@ public class HyperspaceShip : GameEnt {
 			if (newWeapon != null) {
 				newWeapon.cachedTransform.position = weapon.cachedTransform.position;
 				newWeapon.cachedTransform.rotation = weapon.cachedTransform.rotation;
+				// A pooled pickup weapon that is replaced goes back to its pool.
+				if (defaultWeapon != null && weapon != defaultWeapon) {
+					PathologicalGames.PoolManager.Pools["effects"].Despawn(weapon.transform);
+				}
 				weapon = newWeapon;
 				weapon.owner = collider;
 				weapon.cachedTransform.parent = cachedTransform;

@@ -35,10 +35,9 @@ namespace Ixrorio
         /// </summary>
         void OnEnable()
         {
-            // fogMode is stored but never applied here, so the scene's own fog mode stays in
-            // effect.
             RenderSettings.fog = fog;
             RenderSettings.fogColor = fogColor;
+            RenderSettings.fogMode = fogMode;
             RenderSettings.fogDensity = fogDensity;
             RenderSettings.fogStartDistance = fogStartDistance;
             RenderSettings.fogEndDistance = fogEndDistance;
@@ -57,6 +56,7 @@ namespace Ixrorio
         {
             fog = RenderSettings.fog;
             fogColor = RenderSettings.fogColor;
+            fogMode = RenderSettings.fogMode;
             fogDensity = RenderSettings.fogDensity;
             fogStartDistance = RenderSettings.fogStartDistance;
             fogEndDistance = RenderSettings.fogEndDistance;

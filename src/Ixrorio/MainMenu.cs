@@ -169,10 +169,12 @@ namespace Ixrorio {
             // overdue gift goes to the gift screen.
             if (coins >= 200) {
                 ActivateColliders(false);
+                transitioning = true;
                 StartCoroutine(ScreenManager.ReplaceScreen("WinPrizeMenu", false, true));
             }
             else if (GameManager.Singleton.NextFreeGift.CompareTo(System.DateTime.Now) < 0) {
                 ActivateColliders(false);
+                transitioning = true;
                 StartCoroutine(ScreenManager.ReplaceScreen("FreeGiftMenu", false, true));
             }            
         }
@@ -204,12 +206,15 @@ namespace Ixrorio {
             // A completed rewarded video grants a single free prize before the prize screen opens.
             WinPrizeMenu.FreePrizes = 1;
             ActivateColliders(false);
+            transitioning = true;
             StartCoroutine(ScreenManager.ReplaceScreen("WinPrizeMenu", false, true));
         }
 
         protected void DidDismissRewardedVideo() {
-            // Closing the video early only turns input back on; no prize is given.
+            // Closing the video early only turns input back on and hides its background; no prize
+            // is given.
             ActivateColliders(true);
+            videoBg.gameObject.SetActive(false);
         }
 
         void OnFacebook() {
@@ -272,6 +277,7 @@ namespace Ixrorio {
 
         void OnShip() {
             ActivateColliders(false);
+            transitioning = true;
             EventManager.TriggerBeginEndFade("spotlight");
             nextScreen = "ChooseShipMenu";
 		}
@@ -329,12 +335,14 @@ namespace Ixrorio {
 
 		void OnWinPrize() {
             ActivateColliders(false);
+            transitioning = true;
             EventManager.TriggerBeginEndFade("spotlight");
 			nextScreen = "WinPrizeMenu";
 		}
 
 		void OnFreeGift() {
 			ActivateColliders(false);
+			transitioning = true;
 
 			EventManager.TriggerBeginEndFade("spotlight");
 

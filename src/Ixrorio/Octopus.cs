@@ -26,6 +26,7 @@ public class Octopus : WarpShip {
 		base.Restart();
 		// Stops the firing chain and any pending Suicide from the previous life.
 		CancelInvoke();
+		isAttacking = false;
 		lastArmFired = null;
 		for (int i = 0; i < limbs.Length; i++) {
 			limbs[i].movement.Distance = movement.Distance;

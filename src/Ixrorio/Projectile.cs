@@ -90,6 +90,7 @@ namespace Ixrorio
 			base.Restart();
 			
 			t = 0;
+			hyperspaceVelocity = 0;
 			homingTarget = null;
 		}
 		
@@ -109,9 +110,10 @@ namespace Ixrorio
 					// wave phase passes every half second.
 					t += spiralFrequency * Time.deltaTime;
 					if (movement != null) {
-						// When track movement exists the spiral is applied as an offset change;
-						// otherwise the vertical velocity is overwritten while x and z are kept.
-						movement.Offset += spiralHeight * TriangleWave.SmoothTriangleWave(t);
+						// When track movement exists the spiral is applied as an offset speed of up
+						// to spiralHeight a second; otherwise the vertical velocity is overwritten
+						// while x and z are kept.
+						movement.Offset += spiralHeight * TriangleWave.SmoothTriangleWave(t) * Time.deltaTime;
 					} else if (!cachedRigidbody.isKinematic) {
 						cachedRigidbody.velocity = cachedRigidbody.velocity.x * Vector3.right + spiralHeight * TriangleWave.SmoothTriangleWave(t) * Vector3.up + cachedRigidbody.velocity.z * Vector3.forward;
 					}

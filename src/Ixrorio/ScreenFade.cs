@@ -71,9 +71,8 @@ namespace Ixrorio
             if (startEffect != null)
             {
                 CancelInvoke();
-                // endEffect is used without a null check; both effects must be assigned once
-                // either is.
-                endEffect.SetActive(false);
+                if (endEffect != null)
+                    endEffect.SetActive(false);
                 // Switching off then on restarts the effect's animations from the beginning.
                 startEffect.SetActive(false);
                 startEffect.SetActive(true);
@@ -87,7 +86,8 @@ namespace Ixrorio
             if (endEffect != null)
             {
                 CancelInvoke();
-                startEffect.SetActive(false);
+                if (startEffect != null)
+                    startEffect.SetActive(false);
                 endEffect.SetActive(false);
                 endEffect.SetActive(true);
                 beganEnd = true;

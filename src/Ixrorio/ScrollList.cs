@@ -121,13 +121,13 @@ namespace Ixrorio {
 
 		[ContextMenu("PositionItems")]
 		public void PositionItems() {
-			// Inactive children are skipped but keep their index slot, so a hidden child leaves a
-			// gap in the list.
+			// Inactive children are skipped and take no slot, so the active ones sit one spacing
+			// apart.
 			activeChildrenCount=0;
 			for(int i = 0; i<transform.childCount; i++) {
 				Transform child = transform.GetChild(i);
 				if(child.gameObject.activeSelf) {
-					child.transform.localPosition = Direction * ((float)i*spacing);
+					child.transform.localPosition = Direction * ((float)activeChildrenCount*spacing);
 					activeChildrenCount++;
 				}
 			}
@@ -139,9 +139,8 @@ namespace Ixrorio {
 		}
 		
 		public void SmoothScrollTo(int mid,int end,float seconds) {
-			// Stops by name, yet the coroutine is started from an IEnumerator. An earlier auto
-			// scroll may therefore keep running alongside the new one.
-			StopCoroutine("AutoScroll");
+			// An earlier auto scroll, the only coroutine here, stops before the new one starts.
+			StopAllCoroutines();
 			StartCoroutine(AutoScroll(mid,end,seconds));
 		}
 		
@@ -215,15 +214,16 @@ namespace Ixrorio {
 
 		private void RefreshMaterials() {
 			// use the unselect if not found
+			int index = 0;
 			for(int i = 0; i<transform.childCount; i++) {
 				Transform child = transform.GetChild(i);
 				if(child.gameObject.activeSelf) {
 					Renderer[] renderers = child.GetComponentsInChildren<Renderer>();
 					foreach(Renderer r in renderers) {
-						// Compares the raw child index, so a gap left by inactive children keeps
-						// the indexes aligned.
-						r.material = (i==selectionIndex) ? selectedMaterial : unselectedMaterial;
+						// Counts active children only, as PositionItems places them.
+						r.material = (index==selectionIndex) ? selectedMaterial : unselectedMaterial;
 					}
+					index++;
 				}
 			}
 		}

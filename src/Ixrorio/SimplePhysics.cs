@@ -32,7 +32,7 @@ namespace Ixrorio
 			cachedTransform = transform;
 			startLifetime = lifetime;
 			// Rotation axis defaults to this local up when none is set.
-			startUp = cachedTransform.localRotation * cachedTransform.up;
+			startUp = Vector3.up;
 			startLocalPos = cachedTransform.localPosition;
 			startLocalRot = cachedTransform.localRotation;
 			startVelocity = velocity;

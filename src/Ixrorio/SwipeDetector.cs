@@ -39,6 +39,7 @@ namespace Ixrorio {
 		Vector3 lastPos;
 		
 		bool couldBeSwipe;								// input left swipe area but swipe not yet complete
+		bool pressBegan;								// the press started in the swipe area
 		public bool CouldBeSwipe { get { return couldBeSwipe; } }
 
 		void Start() {
@@ -78,7 +79,8 @@ namespace Ixrorio {
 		void Update() {
 			if(Input.GetMouseButtonDown(0)) {
 				//	see if it starts in our designated zone first
-				if(InSwipeRange()) {
+				pressBegan = InSwipeRange();
+				if(pressBegan) {
 					lastSwipe = SwipeDirection.None;
 					lastSwipeTime = 0f;
 					lastPos = Input.mousePosition;
@@ -91,11 +93,11 @@ namespace Ixrorio {
 				}
 				
 			} else if(Input.GetMouseButton(0)) {
-				if(InSwipeRange()) {
+				if(pressBegan && InSwipeRange()) {
 					Vector3 delta = Input.mousePosition - startPos;
 					// Measures drift on the cross axis. Once it passes comfortZone the press is no
 					// longer a swipe, but progress events are still sent while the pointer is in
-					// range.
+					// range, for a press that began in it.
 					float dist = Mathf.Abs((isVertical)?(delta.x):(delta.y));
 					if(dist > comfortZone) {
 						couldBeSwipe = false;

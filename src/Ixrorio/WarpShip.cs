@@ -133,7 +133,7 @@ namespace Ixrorio {
 			damageText = null;
 			ShowCrosshair(false);
 			Unstun();
-			// Shield is cleared first so a pending DisableShield invoke is cancelled, then turned
+			// Shield is cleared first so a pending EnableShield invoke is cancelled, then turned
 			// back on only if enabled.
 			DisableShield();
 			PrepareEffects();
@@ -201,7 +201,7 @@ namespace Ixrorio {
 
 		private void DisableShield() {
 			shielded = false;
-			base.CancelInvoke("DisableShield");
+			base.CancelInvoke("EnableShield");
 			if (shieldEffect != null) {
 				shieldEffect.gameObject.SetActive(false);
 			}
@@ -343,8 +343,9 @@ namespace Ixrorio {
 			if (weapon.IsReadyToFire() && !IsInvoking("FireWeapon")) {
 				// Lowers the shield for shieldAttackDuration when attacking, which leaves the ship
 				// open to damage.
-				if (enableShield && !IsInvoking("DisableShield")) {
-					Invoke("DisableShield", shieldAttackDuration);
+				if (enableShield && !IsInvoking("EnableShield")) {
+					DisableShield();
+					Invoke("EnableShield", shieldAttackDuration);
 				}
 
 				if (anim != null) {

@@ -73,8 +73,7 @@ namespace Ixrorio {
 		
 		public bool IsReadyToFire() {
 			if (lastFire < fireDelay) { return false; }
-			// Ready only when there is energy for the whole volley, yet Fire removes the cost of
-			// just one shot.
+			// Ready only when there is energy for the whole volley, which Fire then removes.
 			if (shotEnergy < shotsPerFire * shotEnergyRequired) { return false; }
 			return true;
 		}
@@ -90,9 +89,8 @@ namespace Ixrorio {
 				Vector3 muzzlePos = cachedTransform.position;
 				if (shotRadius > 0) {
 					if (movement != null) {
-						// Tunnel spread accumulates across the volley, so later shots can drift
-						// further from the centre.
-						offsetFrom += (UnityEngine.Random.value-0.5f)*2*shotRadius;
+						// Each shot of the volley lands within shotRadius of the centre.
+						offsetFrom = (UnityEngine.Random.value-0.5f)*2*shotRadius;
 					}
 					else {
 						Vector2 circle = UnityEngine.Random.insideUnitCircle*shotRadius;
@@ -105,7 +103,7 @@ namespace Ixrorio {
 					fireAngle += shotsAngle/(shotsPerFire-1);
 				}
 			}
-			shotEnergy -= shotEnergyRequired;
+			shotEnergy -= shotsPerFire * shotEnergyRequired;
 			if (spawnEffect != null) {
 				Transform pooledMuzzle = PoolManager.Pools["effects"].Spawn(spawnEffect, cachedTransform.position, cachedTransform.rotation);
 				PoolManager.Pools["effects"].Despawn(pooledMuzzle, 2f);
@@ -167,7 +165,9 @@ namespace Ixrorio {
 			
 			// Stops the projectile from hitting the one who fired it.
 			if (owner != null && owner.enabled && pooledProjectile.collider.enabled) {
-				p.owner = owner;
+				if (p != null) {
+					p.owner = owner;
+				}
 				Physics.IgnoreCollision(pooledProjectile.collider, owner);
 			}
 

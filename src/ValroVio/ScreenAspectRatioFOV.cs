@@ -22,9 +22,10 @@ namespace ValroVio
 
             if (onlyScaleDown == false || defaultAspectRatio > aspectRatio)
             {
-                // Example: 60 degrees with a 16:9 default on a 4:3 screen gives 60 × 1.778 / 1.333
-                // = 80 degrees.
-                camera.fieldOfView = camera.fieldOfView * scaleRate * defaultAspectRatio / aspectRatio;
+                // The tangent of half the view is scaled, which keeps the horizontal view. Example:
+                // 60 degrees with a 16:9 default on a 4:3 screen gives 2 × atan(tan 30 × 1.778 /
+                // 1.333) = 75.2 degrees.
+                camera.fieldOfView = 2f * Mathf.Rad2Deg * Mathf.Atan(Mathf.Tan(0.5f * Mathf.Deg2Rad * camera.fieldOfView) * scaleRate * defaultAspectRatio / aspectRatio);
             }
         }
     }

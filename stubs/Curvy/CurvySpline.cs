@@ -33,14 +33,12 @@ public class CurvySpline : MonoBehaviour
     public bool IsInitialized { get { return initialized; } }
     public float Length { get { return dist[dist.Length - 1]; } }
 
-    // The new point starts where the last one is.
+    // The new point starts at the spline's origin.
     public CurvySplineSegment Add()
     {
         int n = Count;
         GameObject go = new GameObject("CP" + n);
         go.transform.SetParent(transform, false);
-        if (n > 0)
-            go.transform.localPosition = points[n - 1].transform.localPosition;
         CurvySplineSegment cp = go.AddComponent<CurvySplineSegment>();
         points.Add(cp);
         return cp;

@@ -57,6 +57,7 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) {
             foreach (Coroutine c in coroutines) if (c.owner == (object)this && c.methodName == methodName) c.done = true;
         }
+        public void StopCoroutine(Coroutine routine) { routine.done = true; }
         public void StopAllCoroutines() { StopAll(this); }
 
         Coroutine Begin(IEnumerator routine, string methodName) {

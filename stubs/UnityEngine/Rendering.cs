@@ -155,6 +155,7 @@ namespace UnityEngine
     {
         public static bool fog { get; set; }
         public static Color fogColor { get; set; }
+        public static FogMode fogMode { get; set; }
         public static float fogDensity { get; set; }
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; }
