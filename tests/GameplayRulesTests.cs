@@ -53,7 +53,7 @@ public class GameplayRulesTests : GameTest
         Press("Special1");
         Assert.Empty(Live("superShot"));
 
-        Place<WarpShip>("drone", 15);
+        Place<WarpShip>("drone", 15).criticalHitProbability = 0;
         Until(() => Gm.Combo == 1, 5);
         Assert.Equal("1", hud.comboCounter.text);
         Assert.False(hud.hyperspaceSuperWeaponButton.collider.enabled);
@@ -366,6 +366,24 @@ public class GameplayRulesTests : GameTest
         Game.Run(1 / 60f);
         Assert.Equal(1, own());
         Assert.Equal(pooled, sides());
+    }
+
+    [Fact]
+    public void AnAsteroidMadeDuringTheRunBreaksIntoPiecesThatCanBeShot() {
+        Alone();
+        Ship.autoFire = false;
+        Transform prefab = Host.Objects().First(go => go.name == "asteroid" && go.transform.parent.name == "templates").transform;
+        WarpShip rock = ((Transform)UnityEngine.Object.Instantiate(prefab)).GetComponent<WarpShip>(); // as a pool makes one
+        rock.Restart();
+        rock.movement.target = Ship.movement;
+        rock.movement.Distance = Ship.Distance + 30;
+        rock.movement.Initialize();
+        Game.Run(0.2f);
+        rock.TakeDamage(rock.health, Ship);
+        WarpShip piece = Host.Objects().First(go => go.name == "bit0" && go.activeInHierarchy).GetComponent<WarpShip>();
+        Game.Run(0.2f);
+        piece.TakeDamage(1, Ship);
+        Assert.Equal(0, piece.Health);
     }
 
     [Fact]

@@ -92,6 +92,7 @@ public class GameplayTests : GameTest
                 Assert.True(GameManager.Singleton.CurrentDifficulty >= tunnel.minDifficulty, tunnel.name);
                 Assert.Equal(21, last.Spline.Count);
                 Assert.InRange(last.TotalDistance, 200, 260);
+                Assert.True(last.Spline.InterpolateByDistance(0) == last.transform.parent.position); // where the tunnel before ends
                 Vector3 at;
                 Quaternion turn;
                 hm.InterpolateByDistance(last.startDistance + 100, out at, out turn);

@@ -208,6 +208,14 @@ public class StoreTests : GameTest
         GameManager.Singleton.ForceFreeGift();
         Game.Run(1);
         Assert.True(Shown("spinButton") && !Shown("backButton") && !Shown("nextGiftLabel"));
+        int coins = Coins;
+        Game.Hold("spinButton");
+        Game.Run(1);
+        Game.Release();
+        for (int i = 0; i < 1800 && Coins == coins; i++) Host.Step(1 / 60f);
+        Game.Run(1.1f);
+        Assert.StartsWith("Next gift in 00:29:5", Text("nextGiftLabel")); // the gift due here restarts the wait
+        Assert.True(Shown("backButton") && !Shown("spinButton"));
         Assert.Empty(Host.Exceptions);
     }
 

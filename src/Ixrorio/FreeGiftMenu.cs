@@ -59,6 +59,8 @@ namespace Ixrorio {
 		}
 		
 		private void OnSpinEnd(SpinWheelReward reward) {
+			// A gift that fell due while this screen was open restarts the timer, as opening it does.
+			if(GameManager.Singleton != null && GameManager.Singleton.NextFreeGift.CompareTo(DateTime.Now)<0) GameManager.Singleton.UpdateLastFreeGift();
 			if(GameManager.Singleton != null) GameManager.Singleton.AwardFreeGift(reward.amount);
 			AnimateWheelReward(reward, currencyAnchor);
 

@@ -80,8 +80,8 @@ namespace Ixrorio
 			spline.Clear();
 			spline.RefreshImmediately();
 			
-			// Segment count is floored then incremented, so 200 / 10 gives 21 control points; only
-			// the final one skips the random sideways jitter.
+			// Segment count is floored then incremented, so 200 / 10 gives 21 control points; the
+			// first two and the final one skip the random sideways jitter.
 			int numSplineSegments = (int)(splineLength / distanceBetweenSegments) + 1;
 			for (int i = 0; i < numSplineSegments; i++)
 			    AppendSegment(i >= (numSplineSegments - 1));
@@ -166,21 +166,21 @@ namespace Ixrorio
 		void AppendSegment(bool lastSegment)
 		{ 
 		    CurvySplineSegment segment = spline.Add();
-			// Count already includes the point just added, so this is always true after Add.
-			if (spline.Count > 0)
+			// The first point stays where Add puts it, at the spline's origin, where the tunnel
+			// before this one ends.
+			if (spline.Count > 1)
 			{
 			    Vector3 offset = Vector3.right * distanceBetweenSegments;
 			    // The second point and the last point stay level so the tunnel begins and ends
 			    // along the x axis.
-			    if ((spline.Count > 1) && !lastSegment)
+			    if ((spline.Count > 2) && !lastSegment)
 			    {
 			        offset += Vector3.up * Random.Range(-controlPointRandomDistance, controlPointRandomDistance);
 			        offset += Vector3.forward * Random.Range(-controlPointRandomDistance, controlPointRandomDistance);
 			    }
 				
-			    // The offset is applied to the previous point; the first point has none and is
-			    // offset from its own initial position.
-			    CurvySplineSegment last = spline.ControlPoints[Mathf.Max(spline.Count - 2, 0)];
+			    // The offset is applied to the previous point.
+			    CurvySplineSegment last = spline.ControlPoints[spline.Count - 2];
 				segment.Position = last.Transform.position + offset;
 			}
 			spline.RefreshImmediately();

@@ -91,9 +91,13 @@ namespace Ixrorio {
 			if (stunnedEffect != null) {
 				stunnedEffect.gameObject.SetActive(false);
 			}
-			// Shield starts on at Awake no matter what enableShield says; Restart then applies the
-			// real setting.
-			EnableShield();
+			// Shield follows enableShield from Awake, so the pieces a ship leaves on death, which are
+			// never restarted, get the real setting too; Restart applies it again.
+			if (enableShield) {
+				EnableShield();
+			} else {
+				DisableShield();
+			}
 			entType = EntType.Enemy;
 			movement = GetComponent<EntMovement>();
 			movement.StopMoving();
