@@ -372,12 +372,7 @@ public class GameplayRulesTests : GameTest
     public void AnAsteroidMadeDuringTheRunBreaksIntoPiecesThatCanBeShot() {
         Alone();
         Ship.autoFire = false;
-        Transform prefab = Host.Objects().First(go => go.name == "asteroid" && go.transform.parent.name == "templates").transform;
-        WarpShip rock = ((Transform)UnityEngine.Object.Instantiate(prefab)).GetComponent<WarpShip>(); // as a pool makes one
-        rock.Restart();
-        rock.movement.target = Ship.movement;
-        rock.movement.Distance = Ship.Distance + 30;
-        rock.movement.Initialize();
+        WarpShip rock = Place<WarpShip>("asteroid", 30);
         Game.Run(0.2f);
         rock.TakeDamage(rock.health, Ship);
         WarpShip piece = Host.Objects().First(go => go.name == "bit0" && go.activeInHierarchy).GetComponent<WarpShip>();
