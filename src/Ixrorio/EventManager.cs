@@ -76,13 +76,13 @@ namespace Ixrorio
 		public delegate void WarpShipKilled(WarpShip ship, GameEnt attacker);
 		public static event WarpShipKilled OnWarpShipKilled;
 
-		public delegate void TargetChanged(GameEnt ship);
+		public delegate void TargetChanged(GameEnt target);
 		public static event TargetChanged OnTargetChanged;
 
 		public delegate void Achievement(string description, int points);
 		public static event Achievement OnAchievement;
 
-		public delegate void PowerupType(PowerupPickup.PowerupType pickup);
+		public delegate void PowerupType(PowerupPickup.PowerupType type);
 		public static event PowerupType OnPowerupType;
 
 		public delegate void Powerup(PowerupPickup pickup);
@@ -299,11 +299,11 @@ namespace Ixrorio
 			}
 		}
 
-		public static void TriggerTargetChanged(GameEnt ship)
+		public static void TriggerTargetChanged(GameEnt target)
 		{
 			if (EventManager.OnTargetChanged != null)
 			{
-				EventManager.OnTargetChanged(ship);
+				EventManager.OnTargetChanged(target);
 			}
 		}
 
@@ -319,11 +319,11 @@ namespace Ixrorio
 		/// Carries only the PowerupPickup.PowerupType value. TriggerPowerup carries the pickup instance
 		/// itself.
 		/// </summary>
-		public static void TriggerPowerupType(PowerupPickup.PowerupType pickup)
+		public static void TriggerPowerupType(PowerupPickup.PowerupType type)
 		{
 			if (EventManager.OnPowerupType != null)
 			{
-				EventManager.OnPowerupType(pickup);
+				EventManager.OnPowerupType(type);
 			}
 		}
 

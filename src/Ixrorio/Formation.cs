@@ -127,9 +127,9 @@ namespace Ixrorio
 						var prefab = values[index];
 						offset += offsetSpacing;
 
-						var t = PoolManager.Pools["ents"].Spawn(prefab.gameObject);
+						var spawned = PoolManager.Pools["ents"].Spawn(prefab.gameObject);
 
-						var ent = t.GetComponent<GameEnt>();
+						var ent = spawned.GetComponent<GameEnt>();
 						if (ent != null)
 						{							
 							// Restart runs before the coordinates below are set.
@@ -137,7 +137,7 @@ namespace Ixrorio
 							ent.Restart();							
 						}
 
-						var entMovement = t.GetComponent<EntMovement>();
+						var entMovement = spawned.GetComponent<EntMovement>();
 						entMovement.startOffset = offset;
 						entMovement.startDistance = distance;
 						entMovement.faceForward = faceForward;

@@ -598,18 +598,18 @@ public class GameEnt : MonoBehaviour
         // base material, so the blinks speed up. For example, starting at 2s the base gaps are
         // 0.2, 0.17 and so on. It stops once 0.1s or less is left.
         if (mainRenderer != null && detonationTime > 0.1f) {
-            float time1 = 0.1f;
-            float time2 = 0.1f * detonationTime;
+            float flashTime = 0.1f;
+            float gapTime = 0.1f * detonationTime;
             // This compares against the cached instance. SetMaterial does nothing when
             // damageMaterial is null, so the base branch repeats every call.
             if (mainRenderer.material == baseMaterial) {
-                detonationTime -= time2;
+                detonationTime -= gapTime;
                 SetMaterial(damageMaterial);
-                Invoke("DestroyCountdown",time1);
+                Invoke("DestroyCountdown",flashTime);
             } else {
-                detonationTime -= time1;
+                detonationTime -= flashTime;
                 SetMaterial(baseMaterial);
-                Invoke("DestroyCountdown",time2);
+                Invoke("DestroyCountdown",gapTime);
             }
         }
     }

@@ -420,12 +420,12 @@ namespace Ixrorio
             for (int i = activeAnimations.Count, j = 0; j < i; j++)
             {
                 Transform o = activeAnimations[j];
-                MeshRenderer mr1 = o.GetComponent<MeshRenderer>();
-                if (mr1 != null)
+                MeshRenderer mr = o.GetComponent<MeshRenderer>();
+                if (mr != null)
                 {
                     // Re-enables a renderer that AnimateWorldToScreen may have hidden, so the
                     // pooled icon is visible the next time it is spawned.
-                    mr1.enabled = true;
+                    mr.enabled = true;
                 }
 
                 // Deactivating the icon makes its animation coroutine stop at its next activeSelf
@@ -1037,8 +1037,8 @@ namespace Ixrorio
 
             if (startEffectPrefab != null)
             {
-                Transform starEffectInstance = PoolManager.Pools["ui"].Spawn(startEffectPrefab, t.position, Quaternion.identity);
-                PoolManager.Pools["ui"].Despawn(starEffectInstance, 2f);
+                Transform startEffectInstance = PoolManager.Pools["ui"].Spawn(startEffectPrefab, t.position, Quaternion.identity);
+                PoolManager.Pools["ui"].Despawn(startEffectInstance, 2f);
             }
 
             while (timeElapsed < duration)

@@ -92,10 +92,10 @@ namespace Ixrorio {
 
 		void UpdateTopScores() {
 			for (int i = 0; i < ranks.Length; i++) {
-				int range = ranks[i];
+				int rank = ranks[i];
 				// One request per rank with the same start and end, so each response should carry
 				// a single entry.
-				GameCenterManager.LoadScore ("HighScore", range, range, GK_TimeSpan.ALL_TIME, GK_CollectionType.GLOBAL);
+				GameCenterManager.LoadScore ("HighScore", rank, rank, GK_TimeSpan.ALL_TIME, GK_CollectionType.GLOBAL);
 			}
 		}
 

@@ -37,7 +37,7 @@ namespace Ixrorio {
 		private int highScore = -1;
 		private int currentScore;
 		private int freeGiftsAwarded;
-		private float currentDiffuclty;
+		private float currentDifficulty;
 		private bool enableNotifications = true;
 		private DateTime lastFreeGift;
 
@@ -64,9 +64,9 @@ namespace Ixrorio {
 		}
 		
 		public float CurrentDifficulty {
-			get { return currentDiffuclty; }
+			get { return currentDifficulty; }
 			set {
-				currentDiffuclty = value;
+				currentDifficulty = value;
 			}
 		}
 
@@ -276,7 +276,7 @@ namespace Ixrorio {
 
 					// Exit when done
 					if (cinematicTime > cinematicDuration) {
-						ExitCinematcMode();
+						ExitCinematicMode();
 					}
 
 					break;
@@ -452,7 +452,7 @@ namespace Ixrorio {
 			EventManager.TriggerEnteredCinematic(cinematicDuration);
 		}
 		
-		public void ExitCinematcMode() {
+		public void ExitCinematicMode() {
 			state = GameState.Started;
 			Time.timeScale = PlaySpeed;
 		}

@@ -209,21 +209,21 @@ namespace Ixrorio
 			}
 			else
 			{
-			    float splineDist = spline.DistanceToTF(distance);
+			    float tf = spline.DistanceToTF(distance);
 				Vector3 extraOffset = Vector3.zero;
 				// A negative angle disables the sideways offset and keeps a static ent on the
 				// spline centre.
 				if (angle >= 0)
 				{
-					Vector3 tangent = spline.GetTangent(splineDist);
+					Vector3 tangent = spline.GetTangent(tf);
 					Vector3 side = Vector3.Cross(Vector3.up, tangent);
 				    Vector3 up = Vector3.Cross(side, tangent);
 					
 					extraOffset = maxSplineOffset * (Mathf.Cos(angle) * up + Mathf.Sin(angle) * side);
 				}
 				
-				ent.position = spline.Interpolate(splineDist) + extraOffset;
-				ent.rotation = spline.GetOrientationFast(splineDist);
+				ent.position = spline.Interpolate(tf) + extraOffset;
+				ent.rotation = spline.GetOrientationFast(tf);
 			}
 			
 			// Move enemies
@@ -253,8 +253,8 @@ namespace Ixrorio
 						return p;
 					// The divisor is at least 1, so weight drops as difficulty strays from the
 					// game's, for example p 2, difficulty 3, game 1 gives 2 / 3.
-					float liklihood = Mathf.Abs(difficulty - gameDifficulty) + 1;
-					return p / liklihood;
+					float divisor = Mathf.Abs(difficulty - gameDifficulty) + 1;
+					return p / divisor;
 				}
 			}
 			

@@ -53,11 +53,11 @@ namespace Ixrorio
 			
 			// The spline's forward becomes the look direction; faceForward false flips it to face
 			// back along the path.
-			Vector3 up = orientation * Vector3.forward;
+			Vector3 forward = orientation * Vector3.forward;
 			if (!faceForward)
-				up *= -1;
+				forward *= -1;
 			// The up vector points towards the tunnel centre, so objects stand on the tunnel wall.
-			transform.rotation = Quaternion.LookRotation(up, -(orientation * side));
+			transform.rotation = Quaternion.LookRotation(forward, -(orientation * side));
 		}
 		
 		float NormalizeAngle(float angle)

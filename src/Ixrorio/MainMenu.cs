@@ -262,10 +262,10 @@ namespace Ixrorio {
 
 				if (!enoughCoins) {
 					if (LanguageManager.HasInstance) {
-						string prefix = LanguageManager.Instance.GetTextValue("CoinsNeededLabel");
+						string format = LanguageManager.Instance.GetTextValue("CoinsNeededLabel");
 						// E.g. 150 coins gives 50 needed, inserted into the localized format.
 						int needed = 200 - coins;
-						coinsNeededLabel.text = string.Format(prefix, needed);
+						coinsNeededLabel.text = string.Format(format, needed);
 					}
 				}
 			}
@@ -309,10 +309,10 @@ namespace Ixrorio {
 
         void OnLike() {
             if (LanguageManager.HasInstance) {
-                string label = LanguageManager.Instance.GetTextValue("LikeGameLabel");
-                string title = LanguageManager.Instance.GetTextValue("RateUsLabel");
+                string title = LanguageManager.Instance.GetTextValue("LikeGameLabel");
+                string message = LanguageManager.Instance.GetTextValue("RateUsLabel");
 
-                IOSRateUsPopUp.Create(label, title);
+                IOSRateUsPopUp.Create(title, message);
             }
 		}
 

@@ -108,7 +108,7 @@ namespace Ixrorio
                 sounds[i].enabled = false;
                 
             // wait for one frame
-            string name = instance.name;
+            string instanceName = instance.name;
 	        // The name is saved before this wait because the instance may be destroyed during it,
 	        // and the log below still needs it.
 	        yield return new WaitForEndOfFrame();
@@ -123,7 +123,7 @@ namespace Ixrorio
                     sounds[i].enabled = true;
             }
             else
-                Debug.Log("could not despawn " + name);
+                Debug.Log("could not despawn " + instanceName);
 	        
             // stop mixer and unmute
             MasterAudio.StopMixer();

@@ -8,7 +8,7 @@ namespace Ixrorio {
 public class Octopus : WarpShip {
 	public OctopusArm[] limbs;
 	public float fireRate = 0.5f;
-	private int lastFire = -1;
+	private int lastArmIndex = -1;
 	private bool fireCCW = false;
 	private OctopusArm lastArmFired;
 	private bool isAttacking = false;
@@ -90,16 +90,16 @@ public class Octopus : WarpShip {
 		// from any start.
 		for (int i = 0; i < limbs.Length*2; ++i) {
 		
-			lastFire += (fireCCW ? -1 : 1);
-			if (lastFire >= limbs.Length || lastFire < 0) {
+			lastArmIndex += (fireCCW ? -1 : 1);
+			if (lastArmIndex >= limbs.Length || lastArmIndex < 0) {
 				fireCCW = !fireCCW;
-				lastFire = (fireCCW ? limbs.Length-1 : 0);
+				lastArmIndex = (fireCCW ? limbs.Length-1 : 0);
 			}
 			
-			if (limbs[lastFire].isActiveAndEnabled && limbs[lastFire].health > 0) {
+			if (limbs[lastArmIndex].isActiveAndEnabled && limbs[lastArmIndex].health > 0) {
 				// The same arm never fires twice running unless it is the only one left.
-				if (limbs[lastFire] != lastArmFired || n == 1) {
-					arm = limbs[lastFire];
+				if (limbs[lastArmIndex] != lastArmFired || n == 1) {
+					arm = limbs[lastArmIndex];
 					break;
 				}
 			}

@@ -42,12 +42,12 @@ public class OctopusArm : Obstacle {
 			
 			// Position this arm looks like it's in (for 
 			// rendering using the same effects as rest of game).
-			Vector3 localOct = octopus.cachedTransform.position + localPos + centerDistance * norm;
-			lineRenderer.SetPosition(i, localOct);
+			Vector3 worldPos = octopus.cachedTransform.position + localPos + centerDistance * norm;
+			lineRenderer.SetPosition(i, worldPos);
 			
 			// If this can fire, move the weapon there.
 			if (weapon != null && i == segments-1) {
-				weapon.cachedTransform.position = localOct;
+				weapon.cachedTransform.position = worldPos;
 			}
 		}
 	}

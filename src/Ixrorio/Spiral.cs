@@ -40,12 +40,12 @@ namespace Ixrorio {
 				points = new Vector3[numPoints];
 			}
 			
-			float r = 0f;
+			float theta = 0f;
 			for(int i = 0; i < points.Length; i++) {
-				float x = Mathf.Cos(r);
-				float y = Mathf.Sin(r);
+				float x = Mathf.Cos(theta);
+				float y = Mathf.Sin(theta);
 				points[i] = new Vector3(x,y,0);
-				r += thetaScale;
+				theta += thetaScale;
 			}
 
 			// precalc point depth

@@ -75,9 +75,9 @@ namespace Ixrorio {
 		/// </summary>
 		public static int ShipsRemaining {
 			get {
-				int i = ships.Count;
+				int shipCount = ships.Count;
 				int remaining = 0;
-				for (int c = 0; c < i; c++) {
+				for (int c = 0; c < shipCount; c++) {
 					if (ships[c].gameObject.activeInHierarchy) {
 						remaining++;
 					}
@@ -243,22 +243,22 @@ namespace Ixrorio {
 					if (lootDrops[c] == null) { return; }
 					LootDrop ld = lootDrops[c].GetComponent<LootDrop>();
 					if (ld != null && ld.mobileOnly) {}
-					Transform go = PathologicalGames.PoolManager.Pools["ents"].Spawn(lootDrops[c]);
+					Transform drop = PathologicalGames.PoolManager.Pools["ents"].Spawn(lootDrops[c]);
 					// The drop is scheduled to return to the pool after 6 seconds whether or not
 					// it is collected.
-					PathologicalGames.PoolManager.Pools["ents"].Despawn(go, 6);
-					go.position = cachedTransform.position;
-					go.rotation = cachedTransform.rotation;
-					EntMovement em = go.GetComponent<EntMovement>();
+					PathologicalGames.PoolManager.Pools["ents"].Despawn(drop, 6);
+					drop.position = cachedTransform.position;
+					drop.rotation = cachedTransform.rotation;
+					EntMovement em = drop.GetComponent<EntMovement>();
 					if (em != null) {
 						em.Distance = movement.Distance;
 						em.Offset = movement.Offset;
 						em.Depth = movement.Depth;
 						em.Initialize();
 					}
-					LootDrop go_ld = go.GetComponent<LootDrop>();
-					if (go_ld != null) {
-						go_ld.SpawnDrops();
+					LootDrop lootDrop = drop.GetComponent<LootDrop>();
+					if (lootDrop != null) {
+						lootDrop.SpawnDrops();
 					}
 					break;
 				}
@@ -305,12 +305,12 @@ namespace Ixrorio {
 			for (int c = 0; c < shipCount; c++) {
 				WarpShip ship = ships[c];
 				if (ship == this || !ship.gameObject.activeInHierarchy) { continue; }
-				float d1 = movement.Depth - ship.movement.Depth;
-				float d2 = movement.DisplacementFrom(ship.movement); 
+				float depthGap = movement.Depth - ship.movement.Depth;
+				float distanceGap = movement.DisplacementFrom(ship.movement); 
 				// Only ships at about the same depth (within 1) and within 20 along the tunnel
 				// push each other.
-				if ((d1 > 0 ? d1 : -d1) <= 1) {
-					if ((d2 > 0 ? d2 : -d2) < 20) {
+				if ((depthGap > 0 ? depthGap : -depthGap) <= 1) {
+					if ((distanceGap > 0 ? distanceGap : -distanceGap) < 20) {
 						float diff = -movement.OffsetFrom(ship.movement);
 						// Gaps below 0.1 are skipped so the 1/diff² term cannot blow up. A gap of
 						// 1 gives a push of 20000, a gap of 10 gives 200.
