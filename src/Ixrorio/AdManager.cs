@@ -62,9 +62,7 @@ namespace Ixrorio {
 		private void Awake() {
 			// Initialisation is skipped entirely where ads are unsupported.
 			if (Advertisement.isSupported) {
-				var gameId = String.Empty;
-				
-				gameId = unityAndroidVideoAdAppId;
+				var gameId = unityAndroidVideoAdAppId;
 					
 				Advertisement.Initialize(gameId, unityVideoAdTestMode);
 			}

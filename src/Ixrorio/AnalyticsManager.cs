@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// Defines the ixrorio namespace.
 namespace Ixrorio {
 	/// Defines the analytics manager.
-	public class AnalyticsManager : UnityEngine.MonoBehaviour {
+	public class AnalyticsManager : MonoBehaviour {
 	    private static AnalyticsManager am = null;
 	    /// <summary>
 	    /// Null until a spawner assigns it, so callers should check it first.

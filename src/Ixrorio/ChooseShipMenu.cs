@@ -223,7 +223,7 @@ namespace Ixrorio
         void UpdateCollectionCount()
         {
             // Shown as owned:total, for example "3:8".
-            this.shipsCollected.text = ShipManager.Singleton.ShipsOwned + ":" + ShipManager.Singleton.ShipCount;
+            shipsCollected.text = ShipManager.Singleton.ShipsOwned + ":" + ShipManager.Singleton.ShipCount;
         }
 
         // callback for zoom on selection

@@ -87,8 +87,7 @@ namespace Ixrorio
 			// is Menu.
 			if (GameManager.Singleton != null)
 			{
-				var State = GameManager.Singleton.State;
-				if (State == GameManager.GameState.Menu)
+				if (GameManager.Singleton.State == GameManager.GameState.Menu)
 				{
 					return;
 				}

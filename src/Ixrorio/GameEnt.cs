@@ -113,7 +113,7 @@ public class GameEnt : MonoBehaviour
     protected bool startUseGravity;
     protected bool born;
 
-    [System.NonSerializedAttribute] public EntMovement movement;
+    [System.NonSerialized] public EntMovement movement;
 
     public Transform cachedTransform;
     public Rigidbody cachedRigidbody;
@@ -373,7 +373,7 @@ public class GameEnt : MonoBehaviour
                 for (int i=0;i<col.contacts.Length;i++) {
                     // Contact normals point toward this ent, so they are negated to point outward
                     // when the collision belongs to this ent.
-                    if (Vector3.Dot(damageOrientation,(isThisEntsCollision ? -1 : 1)*col.contacts[i].normal) > 0.9f*1) {
+                    if (Vector3.Dot(damageOrientation,(isThisEntsCollision ? -1 : 1)*col.contacts[i].normal) > 0.9f) {
                         return true;
                     }
                 }

@@ -491,7 +491,7 @@ namespace Ixrorio
             }
             else if (m >= 3)
             {
-                multiKill.gameObject.SetActive(true);
+                multiKill.SetActive(true);
                 if (tp != null)
                 {
                     tp.PlayForward();
@@ -624,7 +624,7 @@ namespace Ixrorio
             // up and only the last one sets the text.
             CancelInvoke("HideAchievement");
             TweenPosition tp = achievement.GetComponent<TweenPosition>();
-            achievement.gameObject.SetActive(true);
+            achievement.SetActive(true);
 
             if (tp != null)
             {
@@ -718,8 +718,7 @@ namespace Ixrorio
         {
             // Fill fraction of current over target, for example 3 of 4 gives 0.75. Target must not
             // be zero.
-            float p = (float)m / (float)target;
-            energyProgress.value = p;
+            energyProgress.value = (float)m / target;
         }
 
         /// <summary>

@@ -148,7 +148,7 @@ namespace Ixrorio {
 				// zero from counting.
 				if (enemiesKilled % 20 == 0 && enemiesKilled > 0) {
 					string localizedValue = SmartLocalization.LanguageManager.Instance.GetTextValue("EnemyAchievement");
-					string achievementText = string.Format(localizedValue, enemiesKilled);;
+					string achievementText = string.Format(localizedValue, enemiesKilled);
 					
 					CurrentScore += 10;
 					EventManager.TriggerAchievement(achievementText, 10);
@@ -169,7 +169,7 @@ namespace Ixrorio {
 				int timeCheck = (int)timeAlive;
 				if (timeCheck % 30 == 0 && timeCheck > 0) {
 					string localizedValue = SmartLocalization.LanguageManager.Instance.GetTextValue("TimeAchievement");
-					string achievementText = string.Format(localizedValue, timeCheck);;
+					string achievementText = string.Format(localizedValue, timeCheck);
 					
 					CurrentScore += 10;
 					EventManager.TriggerAchievement(achievementText, 10);

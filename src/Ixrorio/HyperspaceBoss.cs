@@ -31,7 +31,7 @@ namespace Ixrorio {
 		
 		protected override void Attack() {
 			
-			lastFire += UnityEngine.Time.deltaTime;
+			lastFire += Time.deltaTime;
 			
 			// lastFire grows every call even when it can't shoot, so it fires as soon as it is
 			// visible and in range.
@@ -65,7 +65,7 @@ namespace Ixrorio {
 			lastArmIndex = (1 + lastArmIndex)%2;
 			
 			Weapon currentWeapon = ((lastArmIndex==0)?weaponLeft:weaponRight);
-			UnityEngine.GameObject projectile = currentWeapon.Fire(movement, -1.0f);
+			GameObject projectile = currentWeapon.Fire(movement, -1.0f);
 			if (projectile != null)
 			{
 				HyperspaceMovement projMovement = projectile.GetComponent<HyperspaceMovement>();

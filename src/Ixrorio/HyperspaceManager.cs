@@ -88,7 +88,7 @@ namespace Ixrorio
 				Tunnel tunnel = tunnelPrefab.GetComponent<Tunnel>();
 				// Tunnels not at the current difficulty were not normalized, so skipping them
 				// keeps the cumulative sum consistent.
-				if ((tunnel == null) || tunnel.IsCurrentDifficulty == false)
+				if ((tunnel == null) || !tunnel.IsCurrentDifficulty)
 					continue;
 				
 				if (randomValue <= (total + tunnel.NormalizedLiklihood))

@@ -356,9 +356,8 @@ public class HyperspaceShip : GameEnt {
 				// Homing shots lock on to the nearest enemy at firing time, looking up to 50 units
 				// ahead within 180 degrees; with none found they fly unguided.
 				if (data.movementTrajectory == Projectile.Movement.Homing) {
-					GameEnt target = null;
 					// First, try to seek a fresh enemy in the direction we are going.
-					target = GameEnt.FindNearestHyperspace(EntType.Enemy, Distance, Offset, true, movement.Depth-1f, movement.Depth+5f, 0f, 50f, 180f);
+					GameEnt target = GameEnt.FindNearestHyperspace(EntType.Enemy, Distance, Offset, true, movement.Depth-1f, movement.Depth+5f, 0f, 50f, 180f);
 					if (target != null) {
 						data.SetHomingTarget(target.cachedTransform);
 					}

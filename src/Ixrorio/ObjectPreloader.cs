@@ -97,7 +97,7 @@ namespace Ixrorio
                     100f * Camera.main.transform.forward;
 
             // disable all sound components
-            DarkTonic.MasterAudio.EventSounds[] soundEvents = instance.GetComponentsInChildren<DarkTonic.MasterAudio.EventSounds>();
+            EventSounds[] soundEvents = instance.GetComponentsInChildren<EventSounds>();
             for (int i = 0; i < soundEvents.Length; i ++)
                 soundEvents[i].enabled = false;
             

@@ -63,7 +63,7 @@ namespace Ixrorio
         {
             // Shrinks closeScreen over 0.25 s before popping. Without one, the screen pops at
             // once.
-            if ((bool)closeScreen)
+            if (closeScreen != null)
             {
                 TweenScale ts = TweenScale.Begin(closeScreen, 0.25f, Vector3.zero);
                 ts.method = UITweener.Method.EaseOut;

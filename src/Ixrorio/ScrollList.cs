@@ -127,7 +127,7 @@ namespace Ixrorio {
 			for(int i = 0; i<transform.childCount; i++) {
 				Transform child = transform.GetChild(i);
 				if(child.gameObject.activeSelf) {
-					child.transform.localPosition = Direction * ((float)activeChildrenCount*spacing);
+					child.transform.localPosition = Direction * (activeChildrenCount*spacing);
 					activeChildrenCount++;
 				}
 			}

@@ -95,8 +95,7 @@ namespace Ixrorio
 			if (ships == null) return;
 
 			for (int i = 0; i < ships.Length; i++) {
-				ShipAttributes shipAttributes = ships[i];
-				if (id == shipAttributes.id) {
+				if (id == ships[i].id) {
 					CurrentShipIndex = i;
 					break;
 				}
@@ -133,8 +132,7 @@ namespace Ixrorio
 
 			int total = 0;
 			for (int i = 0; i < ships.Length; i++) {
-				ShipAttributes a = ships[i];
-				total += a.prizeChance;
+				total += ships[i].prizeChance;
 			}
 
 			int rand = Random.Range(0, total);

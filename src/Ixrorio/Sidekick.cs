@@ -36,9 +36,8 @@ namespace Ixrorio
 		
 		private void MaybeAttack ()
 		{
-			GameEnt.EntType entType = GameEnt.EntType.Enemy;
 			// Searches only enemy ships within two depth units of the followed movement.
-			currentEnemy = GameEnt.FindNearestHyperspace(entType, followMovement.Distance, followMovement.Offset, true, followMovement.Depth - 2, followMovement.Depth + 2, 0, 40, 60);
+			currentEnemy = GameEnt.FindNearestHyperspace(GameEnt.EntType.Enemy, followMovement.Distance, followMovement.Offset, true, followMovement.Depth - 2, followMovement.Depth + 2, 0, 40, 60);
 			if (currentEnemy != null) {
 				EventManager.TriggerShake(0.0025f, 0.01f);
 				// Small recoil; LateUpdate eases the sidekick back to its anchor.

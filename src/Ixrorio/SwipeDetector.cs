@@ -114,7 +114,7 @@ namespace Ixrorio {
 				}
 				
 			} else if(Input.GetMouseButtonUp(0)) {
-				if(couldBeSwipe==true) {
+				if(couldBeSwipe) {
 					float time = Time.time - startTime;
 					Vector3 swipe = Input.mousePosition - startPos;
 					float dist = Mathf.Abs((isVertical)?swipe.y:swipe.x);

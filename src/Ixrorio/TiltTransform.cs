@@ -15,8 +15,7 @@ namespace Ixrorio
 		private Vector3 lookOffset;
 
 		public Quaternion CurrentTilt { get {
-				Quaternion tilt = Quaternion.Euler(lookOffset);
-				return tilt;
+				return Quaternion.Euler(lookOffset);
 			}
 		}
 

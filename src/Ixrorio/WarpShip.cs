@@ -163,15 +163,14 @@ namespace Ixrorio {
 				childrenOnDeathInstance.position = cachedTransform.position;
 				childrenOnDeathInstance.rotation = cachedTransform.rotation;
 				childrenOnDeathInstance.gameObject.SetActive(true);
-				HyperspaceMovement hm = movement as HyperspaceMovement;
-				bool isHyperSpaceMovement = hm != null;
+				bool isHyperSpaceMovement = movement is HyperspaceMovement;
 				var entMovements = childrenOnDeathInstance.GetComponentsInChildren<EntMovement>();
 				foreach (var em in entMovements) {
           em.Distance = movement.Distance;
 					if (isHyperSpaceMovement) {
 						// Each child is turned around the tunnel by its own torque divided by 2π,
 						// so children with different torque spread apart.
-						em.Offset = isHyperSpaceMovement ? movement.Offset + em.torque/(2*Mathf.PI) : movement.Offset + 2.5f;
+						em.Offset = movement.Offset + em.torque/(2*Mathf.PI);
 					}
           em.Depth = movement.Depth;
           em.gameObject.SetActive(true);
@@ -182,7 +181,7 @@ namespace Ixrorio {
 
 		public void Stun(float duration) {
 			stunned = true;
-			base.Invoke("Unstun", duration);
+			Invoke("Unstun", duration);
 			if (stunnedEffect != null) {
 				stunnedEffect.gameObject.SetActive(true);
 			}
@@ -205,7 +204,7 @@ namespace Ixrorio {
 
 		private void DisableShield() {
 			shielded = false;
-			base.CancelInvoke("EnableShield");
+			CancelInvoke("EnableShield");
 			if (shieldEffect != null) {
 				shieldEffect.gameObject.SetActive(false);
 			}
@@ -241,8 +240,6 @@ namespace Ixrorio {
 				if (liklihood <= currentLiklihood) {
 					// An empty slot means this share of rolls drops nothing.
 					if (lootDrops[c] == null) { return; }
-					LootDrop ld = lootDrops[c].GetComponent<LootDrop>();
-					if (ld != null && ld.mobileOnly) {}
 					Transform drop = PathologicalGames.PoolManager.Pools["ents"].Spawn(lootDrops[c]);
 					// The drop is scheduled to return to the pool after 6 seconds whether or not
 					// it is collected.

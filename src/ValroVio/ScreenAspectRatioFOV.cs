@@ -20,7 +20,7 @@ namespace ValroVio
             float defaultAspectRatio = defaultScreenWidth / defaultScreenHeight;
             float aspectRatio = ((float)camera.pixelWidth) / ((float)camera.pixelHeight);
 
-            if (onlyScaleDown == false || defaultAspectRatio > aspectRatio)
+            if (!onlyScaleDown || defaultAspectRatio > aspectRatio)
             {
                 // The tangent of half the view is scaled, which keeps the horizontal view. Example:
                 // 60 degrees with a 16:9 default on a 4:3 screen gives 2 × atan(tan 30 × 1.778 /
