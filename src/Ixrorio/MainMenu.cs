@@ -167,7 +167,7 @@ namespace Ixrorio {
 
             // At 200 or more coins the menu goes straight to the prize screen; otherwise an
             // overdue gift goes to the gift screen.
-            if (coins >= 200) {
+            if (coins >= StorePackages.PrizePurchasePrice) {
                 ActivateColliders(false);
                 transitioning = true;
                 StartCoroutine(ScreenManager.ReplaceScreen("WinPrizeMenu", false, true));
@@ -255,7 +255,7 @@ namespace Ixrorio {
 			if (GameStore.Singleton != null) {
                 int coins = GameStore.Singleton.GetItemBalance("currency_coin");
 
-                bool enoughCoins = coins >= 200;
+                bool enoughCoins = coins >= StorePackages.PrizePurchasePrice;
 
 				winPrizeButton.gameObject.SetActive(enoughCoins);
 				coinsNeeded.gameObject.SetActive(!enoughCoins);
@@ -264,7 +264,7 @@ namespace Ixrorio {
 					if (LanguageManager.HasInstance) {
 						string format = LanguageManager.Instance.GetTextValue("CoinsNeededLabel");
 						// E.g. 150 coins gives 50 needed, inserted into the localized format.
-						int needed = 200 - coins;
+						int needed = StorePackages.PrizePurchasePrice - coins;
 						coinsNeededLabel.text = string.Format(format, needed);
 					}
 				}
